@@ -7,7 +7,7 @@ using System.IO.Ports;
 
 using MenuVALMETRA;
 using SELVETIX.Variables;
-using SELVETIX.MainForm;
+using static SELVETIX.MainForm;
 
 namespace Menu
 {

@@ -3,23 +3,14 @@ using MenuVALMETRA;
 using System.Windows.Forms;
 using SELVETIX.Variables;
 using System.Drawing;
-using SELVETIX.Binary;
-using SELVETIX.MainForm;
 
 
 using SELVETIX;
 
 namespace Menu
 {
-    public class SELVETIX_Menu
+    public partial class SELVETIX_Menu
     {
-        private SubMenuPanel ProfilePropertiesPanel;
-        private SubMenuPanel ProfileListPanel;
-        private SubMenuPanel UstListPanel;
-        private SubMenuPanel TrdListPanel;
-        private SubMenuPanel PenListPanel;
-
-        public DeviceVariables Device;
         #region Сеть
         private void BeforeRedrawEthernetPanel(SubMenuPanel panel)
         {

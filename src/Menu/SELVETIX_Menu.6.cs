@@ -2,9 +2,7 @@ using System;
 using System.Drawing;
 using MenuVALMETRA;
 using SELVETIX.Variables;
-using Spooler;
 using SELVETIX;
-using SELVETIX.MainForm;
 
 namespace Menu
 {

@@ -11,7 +11,7 @@ namespace Menu
 	/// <summary>
 	/// Метод для построения меню для РМТ-39
 	/// </summary>
-	public class SELVETIX_Menu
+	public partial class SELVETIX_Menu
 	{
 		#region Объявление переменных
 
@@ -159,20 +159,6 @@ namespace Menu
 		private SubMenuPanel ScreenListPanel;
 
 		#endregion
-
-		/// <summary>поле класса переменных устройства</summary>
-		public DeviceVariables Device;
-
-		/// <summary>форма общих настроек программы</summary>
-		private ProgProperties MainPropertiesForm;
-
-		/// <summary>форма настроек подключения к прибору</summary>
-		private ConnectDev ConnectDevForm;
-
-		/// <summary>стиль неактивных ссылок</summary>
-		private MenuStyleClass DisabledStyle;
-
-        public AddDiskrDataForm AddDiskrForm;
 
 		#endregion
 

@@ -12,7 +12,7 @@ namespace SELVETIX.Variables
 		/// <summary>
 		/// Имя объекта
 		/// </summary>
-		public string Name;
+		public virtual string Name { get; set; }
 		/// <summary>
 		/// Флаг что имя изменилось
 		/// </summary>
