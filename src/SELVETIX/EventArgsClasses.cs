@@ -99,4 +99,32 @@ namespace SELVETIX
 			}
 		}
 	}
+
+	/// <summary>
+	/// Аргументы события ошибки обмена через порт
+	/// </summary>
+	public class PortErrorEventArgs : EventArgs
+	{
+		/// <summary>
+		/// Код ошибки
+		/// </summary>
+		public uint ErrorCode;
+		/// <summary>
+		/// Текст сообщения
+		/// </summary>
+		public string ErrorParcel;
+
+		public PortErrorEventArgs(uint ErrorCode, string ErrorParcel)
+		{
+			this.ErrorCode = ErrorCode;
+			this.ErrorParcel = ErrorParcel;
+		}
+	}
+
+	/// <summary>
+	/// Аргументы события приёма посылки из порта
+	/// </summary>
+	public class PortInputEventArgs : EventArgs
+	{
+	}
 }

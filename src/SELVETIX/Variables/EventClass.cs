@@ -273,7 +273,7 @@ namespace SELVETIX.Variables
 						{
 							for (i=0; i<count; i++)
 							{
-								j=dirs[i].LastIndexOf("\\");
+								j=dirs[i].LastIndexOf(Path.DirectorySeparatorChar);
 								if (dirs[i].Length>j+1)
 								{
 									dirs[i] = dirs[i].Substring(j+1);

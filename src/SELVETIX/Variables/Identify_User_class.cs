@@ -289,7 +289,7 @@ namespace SELVETIX.Variables
 				bool resol = true;
 				int AU = 0;
 
-				string FilePath = "\\Hard Disk\\Projects\\Users\\" + Index.ToString();
+				string FilePath = ParentDevice.PrjName + "\\Users\\" + Index.ToString();
 				try
 				{
 					if( Directory.Exists( FilePath ) == false )
@@ -336,7 +336,7 @@ namespace SELVETIX.Variables
 			{
 				StreamWriter w = null;
 				bool resol = true;
-				string FilePath = "\\Hard Disk\\Projects\\Users\\" + Index.ToString();
+				string FilePath = ParentDevice.PrjName + "\\Users\\" + Index.ToString();
 
 				try
 				{
@@ -378,7 +378,7 @@ namespace SELVETIX.Variables
 
 			public void DeleteSettings()
 			{
-				string FilePath = "\\Hard Disk\\Projects\\Users\\" + Index.ToString();
+				string FilePath = ParentDevice.PrjName + "\\Users\\" + Index.ToString();
 
 				try
 				{

@@ -1076,7 +1076,7 @@ namespace SELVETIX.Variables
             lock (Ust.SyncRoot)
             {
                 res = 1;
-                index = 0;
+                index = -1;
                 // Naming starts at Count + 1 and steps up until no setpoint has that name. With
                 // "Уставка 1" and "Уставка 3" present, Count is 2, so 3 is tried first and
                 // "Уставка 4" is chosen. i is a byte and wraps after 255.
@@ -1126,7 +1126,7 @@ namespace SELVETIX.Variables
             lock (Trend.SyncRoot)
             {
                 res = 1;
-                index = 0;
+                index = -1;
                 // Trend names follow the same rule as setpoints: start at Count + 1 and skip any
                 // name already used.
                 i = (byte)(Trend.Count + 1);
@@ -1321,7 +1321,7 @@ namespace SELVETIX.Variables
                             MassInt.Clear();
                             for (int i = 0; i < Count; i++)
                             {
-                                MassIndex = Strings[i].LastIndexOf("\\");
+                                MassIndex = Strings[i].LastIndexOf(Path.DirectorySeparatorChar);
                                 if (Strings[i].Length > (MassIndex + 1))
                                 {
                                     Strings[i] = Strings[i].Substring(MassIndex + 1);
@@ -1366,7 +1366,7 @@ namespace SELVETIX.Variables
                             MassInt.Clear();
                             for (int i = 0; i < Count; i++)
                             {
-                                MassIndex = Strings[i].LastIndexOf("\\");
+                                MassIndex = Strings[i].LastIndexOf(Path.DirectorySeparatorChar);
                                 if (Strings[i].Length > (MassIndex + 1))
                                 {
                                     Strings[i] = Strings[i].Substring(MassIndex + 1);
@@ -1441,7 +1441,7 @@ namespace SELVETIX.Variables
                         {
                             for (int ii = 0; ii < Count; ii++)
                             {
-                                MassIndex = Strings[ii].LastIndexOf("\\");
+                                MassIndex = Strings[ii].LastIndexOf(Path.DirectorySeparatorChar);
                                 if (Strings[ii].Length > (MassIndex + 1))
                                 {
                                     Strings[ii] = Strings[ii].Substring(MassIndex + 1);

@@ -3,9 +3,6 @@ using System.Collections;
 using System.Windows.Forms;
 using System.ComponentModel;
 using System.IO;
-using SELVETIX.Constants_Enums;
-using SELVETIX.ModulesEditors_Viewers;
-using SELVETIX.Threads;
 
 namespace SELVETIX.Variables
 {
@@ -197,7 +194,7 @@ namespace SELVETIX.Variables
 			// The new Index is one above the largest existing Index, not the list count. After
 			// deletions, indices therefore stay unique but may have gaps. For example, indices 1,
 			// 4 give 5.
-			v=0;
+			v=-1;
 			foreach(Channal_class a in Channal)
 			{
 				if(a.Index>v)
@@ -481,7 +478,7 @@ namespace SELVETIX.Variables
 							{
 								// Only the last path segment is kept. Folders whose name is not a
 								// number are skipped.
-								k=ChDirArr[i].LastIndexOf("\\");
+								k=ChDirArr[i].LastIndexOf(Path.DirectorySeparatorChar);
 								if(ChDirArr[i].Length>(k+1))
 									ChDirArr[i]=ChDirArr[i].Substring(k+1);
 								ReadStr=ChDirArr[i];
@@ -1547,7 +1544,7 @@ namespace SELVETIX.Variables
 								//Оставляем только имя папки
 								for(u=0;u<Count;u++)
 								{
-									j=ChDirArr[u].LastIndexOf("\\");
+									j=ChDirArr[u].LastIndexOf(Path.DirectorySeparatorChar);
 									if(ChDirArr[u].Length>(j+1))
 										ChDirArr[u]=ChDirArr[u].Substring(j+1);
 								}

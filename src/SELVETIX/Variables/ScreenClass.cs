@@ -294,7 +294,7 @@ namespace SELVETIX.Variables
                             // the directory name used for matching below.
                             for (i = 0; i < count; i++)
                             {
-                                result = files[i].LastIndexOf("\\");
+                                result = files[i].LastIndexOf(Path.DirectorySeparatorChar);
                                 if (files[i].Length > result + 1)
                                     files[i] = files[i].Substring(result + 1);
                             }

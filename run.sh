@@ -1,0 +1,14 @@
+#!/usr/bin/env bash
+# Сборка и запуск. ./run.sh — программа с имитатором регистратора (stubs/recorder.py);
+# ./run.sh test — сборка и тесты. Без дисплея всё идёт под xvfb-run.
+set -e
+cd "$(dirname "$0")"
+mkdir -p bin
+gcc -shared -fPIC -o bin/ptyfix.so stubs/ptyfix.c -ldl
+export MONO_IOMAP=all LD_PRELOAD="$PWD/bin/ptyfix.so"
+x=""; [ -n "$DISPLAY" ] || x="xvfb-run -a"
+if [ "$1" = test ]; then exec $x dotnet test SELVETIX.slnx; fi
+dotnet build SELVETIX.csproj
+python3 stubs/recorder.py & rec=$!
+trap 'kill $rec' EXIT
+$x mono bin/Debug/net48/SELVETIX.exe
