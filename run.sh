@@ -11,4 +11,6 @@ if [ "$1" = test ]; then exec $x dotnet test SELVETIX.slnx; fi
 dotnet build SELVETIX.csproj
 python3 stubs/recorder.py & rec=$!
 trap 'kill $rec' EXIT
+# программа читает список портов при старте: ждём, пока имитатор создаст свой порт
+while [ ! -e /dev/ttyUSB0 ]; do sleep 0.2; done
 $x mono bin/Debug/net48/SELVETIX.exe

@@ -50,18 +50,29 @@ namespace Infragistics.Win.UltraWinEditors
                 e.Graphics.FillRectangle(br, sw);
             e.Graphics.DrawRectangle(Pens.Black, sw);
             TextRenderer.DrawText(e.Graphics, Color.IsNamedColor ? Color.Name : "#" + Color.R.ToString("X2") + Color.G.ToString("X2") + Color.B.ToString("X2"),
-                Font, new Rectangle(sw.Right + 4, 0, Width - sw.Right - 4, Height), ForeColor, TextFormatFlags.VerticalCenter | TextFormatFlags.Left);
+                Font, new Rectangle(sw.Right + 4, 0, Width - sw.Right - 4, Height), ForeColor, TextFormatFlags.VerticalCenter | TextFormatFlags.Left | TextFormatFlags.SingleLine | TextFormatFlags.EndEllipsis);
             ControlPaint.DrawBorder3D(e.Graphics, ClientRectangle, Border3DStyle.Sunken);
         }
 
         protected override void OnClick(EventArgs e)
         {
             base.OnClick(e);
-            using (ColorDialog dlg = new ColorDialog())
+            // окно с TopMost (ProgProperties) закрыло бы собой ColorDialog
+            Form f = FindForm();
+            bool top = (f != null) && f.TopMost;
+            if (top) f.TopMost = false;
+            try
             {
-                dlg.Color = Color;
-                if (dlg.ShowDialog(this) == DialogResult.OK)
-                    Color = dlg.Color;
+                using (ColorDialog dlg = new ColorDialog())
+                {
+                    dlg.Color = Color;
+                    if (dlg.ShowDialog(this) == DialogResult.OK)
+                        Color = dlg.Color;
+                }
+            }
+            finally
+            {
+                if (top) f.TopMost = true;
             }
         }
     }

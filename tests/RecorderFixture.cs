@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Ports;
-using System.Threading;
 using SELVETIX.Variables;
 
 namespace SELVETIX.Tests
@@ -17,18 +16,13 @@ namespace SELVETIX.Tests
 
 		public RecorderFixture()
 		{
-			string root = RepoRoot();
-			// Ссылка от прежнего, убитого запуска указывала бы не туда
-			File.Delete( PortName );
 			recorder = Process.Start( new ProcessStartInfo( "python3",
 				"stubs/recorder.py --port " + PortName + " --address " + Address )
-				{ WorkingDirectory = root, UseShellExecute = false } );
-			for( int i = 0; !File.Exists( PortName ); i++ )
-			{
-				if( recorder.HasExited || (i > 100) )
-					throw new InvalidOperationException( "Имитатор регистратора не создал " + PortName );
-				Thread.Sleep( 100 );
-			}
+				{ WorkingDirectory = RepoRoot(), UseShellExecute = false, RedirectStandardOutput = true } );
+			// имитатор пишет "ready <порт>", когда ссылка создана
+			string line = recorder.StandardOutput.ReadLine();
+			if( (line == null) || !line.StartsWith( "ready" ) )
+				throw new InvalidOperationException( "Имитатор регистратора не создал " + PortName );
 		}
 
 		// Номер PortName в Constants_Enums.ComPort (то, что программа хранит в Device.ComId).
@@ -55,12 +49,10 @@ namespace SELVETIX.Tests
 
 		public void Dispose()
 		{
-			if( !recorder.HasExited )
-			{
+			// по SIGTERM имитатор сам удаляет свою ссылку
+			Process.Start( "kill", "-TERM " + recorder.Id ).WaitForExit();
+			if( !recorder.WaitForExit( 5000 ) )
 				recorder.Kill();
-				recorder.WaitForExit();
-			}
-			File.Delete( PortName );
 		}
 	}
 }

@@ -212,7 +212,6 @@ namespace SELVETIX.Variables
 				else if (o is ReportClass) i = ((ReportClass)o).Index;
 				else if (o is ScreenClass) i = ((ScreenClass)o).Index;
 				else if (o is ProfileClass) i = ((ProfileClass)o).Index;
-				else if (o is Identify_User_class.UserClass) i = ((Identify_User_class.UserClass)o).Index;
 				if (i > v) v = i;
 			}
 			return v + 1;
@@ -1122,7 +1121,7 @@ namespace SELVETIX.Variables
 				DateTime t;
 				if (DateTime.TryParseExact(ReadDevStr("0004"), "dd.MM.yy HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.None, out t))
 					DeviceTime = t;
-				if (ReadDevPar("0005", ref ival, ref dval) && (ival < 2)) Language = (byte)ival; else err++;
+				if (ReadDevPar("0005", ref ival, ref dval)) { if (ival < 2) Language = (byte)ival; } else err++;
 				if (ReadDevPar("0006", ref ival, ref dval)) Set_DataConstSave((byte)ival); else err++;
 				if (ReadDevPar("0007", ref ival, ref dval)) Set_DataTimeSave((byte)ival); else err++;
 				if (ReadDevPar("0008", ref ival, ref dval)) Set_onTime(TimeSpan.FromSeconds((int)dval)); else err++;
@@ -1148,66 +1147,49 @@ namespace SELVETIX.Variables
 				Set_Gateway(ReadDevStr("001C"));
 				if (ReadDevPar("001D", ref ival, ref dval)) Set_TCPort(ival.ToString()); else err++;
 
+				// объекты читаются вне блокировки списков и добавляются прочитанными
 				ClearObjects();
-				lock (Periferals.SyncRoot)
+				for (int k = 0; (k < count[0]) && (k < MaxPeriferalsCount); k++)
 				{
-					for (int k = 0; (k < count[0]) && (k < MaxPeriferalsCount); k++)
-					{
-						PeriferalsClass p = new PeriferalsClass(this, "");
-						p.Index = k;
-						Periferals.Add(p);
-						if (p.GetCOMParamsFromDevice() != 0) err++;
-					}
+					PeriferalsClass p = new PeriferalsClass(this, "");
+					p.Index = k;
+					if (p.GetCOMParamsFromDevice() != 0) err++;
+					lock (Periferals.SyncRoot) Periferals.Add(p);
 				}
-				lock (Pen.SyncRoot)
+				for (int k = 0; (k < count[1]) && (k < MaxPenCount); k++)
 				{
-					for (int k = 0; (k < count[1]) && (k < MaxPenCount); k++)
-					{
-						PenClass p = new PenClass(this, "", MaxUstCount, MaxTrendCount);
-						p.Index = k;
-						Pen.Add(p);
-						if (p.LoadCOMSettings() != 0) err++;
-					}
+					PenClass p = new PenClass(this, "", MaxUstCount, MaxTrendCount);
+					p.Index = k;
+					if (p.LoadCOMSettings() != 0) err++;
+					lock (Pen.SyncRoot) Pen.Add(p);
 				}
-				lock (Event.SyncRoot)
+				for (int k = 0; (k < count[2]) && (k < MaxEventCount); k++)
 				{
-					for (int k = 0; (k < count[2]) && (k < MaxEventCount); k++)
-					{
-						EventClass e = NewEvent("");
-						e.Index = k;
-						Event.Add(e);
-						if (e.LoadCOMSettings() != 0) err++;
-					}
+					EventClass e = NewEvent("");
+					e.Index = k;
+					if (e.LoadCOMSettings() != 0) err++;
+					lock (Event.SyncRoot) Event.Add(e);
 				}
-				lock (Screen.SyncRoot)
+				for (int k = 0; (k < count[3]) && (k < MaxScreenCount); k++)
 				{
-					for (int k = 0; (k < count[3]) && (k < MaxScreenCount); k++)
-					{
-						ScreenClass s = new ScreenClass(this, "", MaxScreenPenCount, MaxScreenDPenCount);
-						s.Index = k;
-						Screen.Add(s);
-						if (s.LoadCOMSettings() != 0) err++;
-					}
+					ScreenClass s = new ScreenClass(this, "", MaxScreenPenCount, MaxScreenDPenCount);
+					s.Index = k;
+					if (s.LoadCOMSettings() != 0) err++;
+					lock (Screen.SyncRoot) Screen.Add(s);
 				}
-				lock (Users.SyncRoot)
+				for (int k = 0; (k < count[4]) && (k < MaxUsersCount); k++)
 				{
-					for (int k = 0; (k < count[4]) && (k < MaxUsersCount); k++)
-					{
-						Identify_User_class.UserClass u = new Identify_User_class.UserClass(this, "", "");
-						u.Index = k;
-						Users.Add(u);
-						if (u.LoadCOMSettings() != 0) err++;
-					}
+					Identify_User_class.UserClass u = new Identify_User_class.UserClass(this, "", "");
+					u.Index = k;
+					if (u.LoadCOMSettings() != 0) err++;
+					lock (Users.SyncRoot) Users.Add(u);
 				}
-				lock (Report.SyncRoot)
+				for (int k = 0; (k < count[5]) && (k < MaxReportCount); k++)
 				{
-					for (int k = 0; (k < count[5]) && (k < MaxReportCount); k++)
-					{
-						ReportClass r = new ReportClass(this, "");
-						r.Index = k;
-						Report.Add(r);
-						if (r.LoadCOMSettings() != 0) err++;
-					}
+					ReportClass r = new ReportClass(this, "");
+					r.Index = k;
+					if (r.LoadCOMSettings() != 0) err++;
+					lock (Report.SyncRoot) Report.Add(r);
 				}
 				if ((startScreen >= 0) && (startScreen < 256)) Set_StartScreen((byte)startScreen);
 			}

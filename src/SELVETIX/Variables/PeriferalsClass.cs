@@ -723,7 +723,7 @@ namespace SELVETIX.Variables
 			public double CorrPointMax;
 			public double CorrPointMin;
 			public double Corr0;
-			public double CorrDiap;
+			public double CorrDiap=1;
 			public double DiapMin;
 			[NonSerialized]
 			public double Pcomp0;
