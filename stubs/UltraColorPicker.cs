@@ -57,23 +57,18 @@ namespace Infragistics.Win.UltraWinEditors
         protected override void OnClick(EventArgs e)
         {
             base.OnClick(e);
-            // окно с TopMost (ProgProperties) закрыло бы собой ColorDialog
+            // Под Mono окно с TopMost (ProgProperties) закрывает собой ColorDialog:
+            // на время выбора цвета такое окно прячется
             Form f = FindForm();
-            bool top = (f != null) && f.TopMost;
-            if (top) f.TopMost = false;
-            try
+            bool hide = (f != null) && f.TopMost;
+            if (hide) f.Visible = false;
+            using (ColorDialog dlg = new ColorDialog())
             {
-                using (ColorDialog dlg = new ColorDialog())
-                {
-                    dlg.Color = Color;
-                    if (dlg.ShowDialog(this) == DialogResult.OK)
-                        Color = dlg.Color;
-                }
+                dlg.Color = Color;
+                if (dlg.ShowDialog(this) == DialogResult.OK)
+                    Color = dlg.Color;
             }
-            finally
-            {
-                if (top) f.TopMost = true;
-            }
+            if (hide) f.Visible = true;
         }
     }
 }

@@ -917,7 +917,7 @@ namespace Menu
 			panel.ParentItem = ChanListPanel.SelectedItem;
 			panel.Name = "Канал: "+panel.ParentItem.Name;
 			// Peripheral channels and channels on an external device hide items 3 to 22 of the
-			// panel; other channels show items 4 to 20 except 17.
+			// panel; other channels show them all again.
 			byte ExtDevType = (panel.ParentItem.ItemObject as PeriferalsClass.Channal_class).Type;
 			bool Ext = (panel.ParentItem.ItemObject as PeriferalsClass.Channal_class).ParentPeriferal.ExternalDevice;
 			//первые два пункта - выбор перферийного модуля и выбор внешнего устройства
@@ -926,12 +926,9 @@ namespace Menu
 				    panel.GetItem(u).Visible = false;
 			else
 			{
-				// Item 3 and items 17, 21 and 22 are left in whatever state a previous channel
-				// set, so they can stay hidden after switching back from an external channel.
-				for(int t = 4;t < 21;t++)
+				// Separators and "Копировать" too, or they stay hidden after a relay or input channel.
+				for(int t = 3;t < 23;t++)
 				{
-                    if (t == 17)
-						continue;
 					panel.GetItem(t).Visible = true;
 					panel.GetItem(t).Visible = true;
 				}

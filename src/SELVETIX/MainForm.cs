@@ -79,6 +79,17 @@ namespace SELVETIX
 				Text = ProgrammName + " -[" + Device.PrjName + "]";
 			}
 			DeviceLabel.Text = Device.Name;
+			Application.Idle += new EventHandler(OnIdle);
+		}
+
+		// Mono без оконного менеджера не возвращает фокус окну, когда закрывается MessageBox
+		// или окно выбора данных: клавиши не доходили бы до меню
+		private void OnIdle(object sender, EventArgs e)
+		{
+			if (ContainsFocus || !Visible) return;
+			foreach (Form f in Application.OpenForms)
+				if ((f != this) && f.Visible) return;
+			Focus();
 		}
 
 		// Освободить все используемые ресурсы.
@@ -87,6 +98,7 @@ namespace SELVETIX
 			Constants_Enums.ErrorEvent -= new VarERROREventHandler(OnVarError);
 			Constants_Enums.ErrorWrEvent -= new VarERROREventHandler(OnVarError);
 			Constants_Enums.EVENTEvent -= new VarEVENTEventHandler(OnVarEvent);
+			Application.Idle -= new EventHandler(OnIdle);
 			base.Dispose(disposing);
 		}
 
@@ -372,6 +384,7 @@ namespace SELVETIX
 				}
 				Device.FindResult = "Найдено плат: " + found.Count.ToString();
 			}
+			// 0 - идёт поиск, 1 - ошибка (Threads.FindPeriferalsThread), 2 - поиск закончен
 			Device.FindState = 2;
 			Device.Progress = 0;
 			ShowProgress();

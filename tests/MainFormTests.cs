@@ -1,0 +1,113 @@
+using System.Reflection;
+using System.Windows.Forms;
+using MenuVALMETRA;
+using SELVETIX.Variables;
+using Xunit;
+
+namespace SELVETIX.Tests
+{
+	// Главное окно так, как его строит программа: меню, редакторы значений, поиск плат
+	public class MainFormTests
+	{
+		// Клавиша так, как её получает обработчик KeyDown элемента
+		private static void Press(Control c, Keys key)
+		{
+			typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic)
+				.Invoke(c, new object[] { new KeyEventArgs(key) });
+		}
+
+		// Выбор пункта панели по тексту и Enter в окно
+		private static void Choose(MainForm form, SubMenuPanel panel, string name)
+		{
+			for (int i = 0; i < panel.ItemsCount; i++)
+				if (panel.GetItem(i).Name == name) panel.SelectedIndex = i;
+			Press(form, Keys.Enter);
+		}
+
+		// Главное меню → Настройки → Настройки регистратора
+		private static SubMenuPanel OpenDeviceSettings(MainForm form)
+		{
+			SubMenuPanel root = form.SelvetixMenu.menu.BaseNode;
+			Choose(form, root, "Настройки");
+			SubMenuPanel settings = root.GetItem(2).NextPanel;
+			Choose(form, settings, "Настройки регистратора");
+			return settings.GetItem(2).NextPanel;
+		}
+
+		[Fact]
+		public void StartBuildsMenuAndEditBoxEnterStoresValue()
+		{
+			using (MainForm form = new MainForm())
+			{
+				form.Show();
+				SubMenuPanel root = form.SelvetixMenu.menu.BaseNode;
+				Assert.Same(form, MainForm.MForm);
+				Assert.Equal(new[] { "Проверка связи", "Чтение настроек", "Настройки", "Запись настроек", "Профили" },
+					new[] { root.GetItem(0).Name, root.GetItem(1).Name, root.GetItem(2).Name, root.GetItem(3).Name, root.GetItem(4).Name });
+
+				SubMenuPanel device = OpenDeviceSettings(form);
+				Choose(form, device, "Имя прибора: ");
+				Assert.True(form.EditBox.Visible);
+				Assert.False(form.KeyPreview);
+				form.EditBox.Text = "Котельная 2";
+				Press(form.EditBox, Keys.Enter);
+
+				Assert.Equal("Котельная 2", form.Device.Name);
+				Assert.False(form.EditBox.Visible);
+				Assert.True(form.KeyPreview);
+			}
+		}
+
+		[Fact]
+		public void ListEnterStoresChosenIndexAndEscapeDropsEdit()
+		{
+			using (MainForm form = new MainForm())
+			{
+				form.Show();
+				SubMenuPanel device = OpenDeviceSettings(form);
+
+				Choose(form, device, "Скорость СОМ порта:  ");
+				Assert.True(form.comboBox1.Visible);
+				form.comboBox1.SelectedIndex = 5;
+				Press(form.comboBox1, Keys.Enter);
+				Assert.Equal(5, form.Device.OutCOM_BaudRate);
+				Assert.False(form.comboBox1.Visible);
+
+				byte addr = form.Device.DevAddress;
+				Choose(form, device, "Сетевой адрес:");
+				// пока редактор открыт, клавиши окна не двигают меню
+				Press(form, Keys.Escape);
+				Assert.True(device.Visible);
+				form.EditBox.Text = "77";
+				Press(form.EditBox, Keys.Escape);
+				Assert.Equal(addr, form.Device.DevAddress);
+				Assert.False(form.EditBox.Visible);
+				Assert.True(form.KeyPreview);
+			}
+		}
+
+		[Fact]
+		public void FindDevicesReplacesBoardsWithTheOnesThatAnswer()
+		{
+			using (RecorderFixture rec = new RecorderFixture())
+			using (MainForm form = new MainForm())
+			{
+				DeviceVariables dev = form.Device;
+				dev.ComId = rec.ComId;
+				dev.DevAddress = RecorderFixture.Address;
+				PeriferalsClass old = dev.AddPeriferal("Старая плата");
+
+				form.FindDevices();
+				dev.oCOM.Close();
+
+				Assert.True(old.Deleted);
+				Assert.Equal(new[] { "Плата AI-1", "Плата DIO-2", "Плата AO-3" },
+					new[] { ((PeriferalsClass)dev.Periferals[0]).Name, ((PeriferalsClass)dev.Periferals[1]).Name, ((PeriferalsClass)dev.Periferals[2]).Name });
+				Assert.Equal(3, dev.Periferals.Count);
+				Assert.Equal(2, ((PeriferalsClass)dev.Periferals[2]).Index);
+				Assert.Equal("Найдено плат: 3", dev.FindResult);
+				Assert.Equal(0, dev.Progress);
+			}
+		}
+	}
+}
