@@ -424,7 +424,7 @@ namespace Menu
                     // Refresh paints the label at once, because the load below blocks the UI
                     // thread until it finishes.
                     MForm.InfoLabel.Refresh();
-                    Device.LoadProject(MForm.folderBrowserDialog.SelectedPath, false);
+                    bool loaded = Device.LoadProject(MForm.folderBrowserDialog.SelectedPath, false);
                     MForm.Text = MForm.ProgrammName + " -[" + Device.PrjName + "]";
                     // The status line is built from the port, baud rate and address of the loaded
                     // project, prefixed by whether a connection test succeeds.
@@ -432,7 +432,8 @@ namespace Menu
                         MForm.DevInfoLabel.Text = "на связи - " + Constants_Enums.ComPort[Device.ComId] + " / " + Constants_Enums.ComSpeedArray[Device.OutCOM_BaudRate] + " / адрес " + Device.DevAddress.ToString();
                     else MForm.DevInfoLabel.Text = "НЕТ связи - " + Constants_Enums.ComPort[Device.ComId] + " / " + Constants_Enums.ComSpeedArray[Device.OutCOM_BaudRate] + " / адрес " + Device.DevAddress.ToString();
                     MForm.DeviceLabel.Text = Device.Name;
-                    MForm.InfoLabel.Visible = false;
+                    // сообщение об ошибке загрузки остаётся в строке
+                    MForm.InfoLabel.Visible = !loaded;
                     MForm.Refresh();
                     return true;
                 }
@@ -486,6 +487,7 @@ namespace Menu
                     Device.Report.Clear();
                     Device.Screen.Clear();
                     Device.Profile.Clear();
+                    Device.EventObject = null;
                     Device.SaveProject(MForm.folderBrowserDialog.SelectedPath, true);
                     MForm.Text = MForm.ProgrammName + " -[" + Device.PrjName + "]";
                     MForm.Refresh();

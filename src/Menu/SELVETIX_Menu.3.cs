@@ -628,7 +628,8 @@ namespace Menu
         /// </summary>
         private void BeforeRedrawProfileListPanel(SubMenuPanel panel)
         {
-            for (int i = 0; i < panel.ItemsCount - 1; i++)
+            // очищаются все MaxProfileCount строк: последняя тоже занята профилем
+            for (int i = 0; i < panel.ItemsCount; i++)
             {
                 panel.GetItem(i).Visible = false;
                 panel.GetItem(i).ItemObject = null;

@@ -364,10 +364,8 @@ namespace Menu
 					{
 						SaveThread = new Thread(new ThreadStart(SaveCOMPars));
 					}
-					// Unlike reading, the write thread starts before the items are disabled, so a
-					// short write can finish and re-enable the menu before this code greys it out
-					// again.
-					SaveThread.Start();
+					// As with reading, the write thread starts only after the items are disabled,
+					// so a short write (no port) cannot re-enable the menu before it is greyed.
 					DisabledStyle.CopyStyleFrom(item.ParentPanel.Style);
 					DisabledStyle.ItemFontColor = Color.Gray;
 					item.ParentPanel.GetItem(0).Style = DisabledStyle;
@@ -379,6 +377,7 @@ namespace Menu
 					item.ParentPanel.GetItem(4).Style = DisabledStyle;
 					item.ParentPanel.GetItem(4).Active = false;
 					item.ParentPanel.Redraw();
+					SaveThread.Start();
 				}
 				else
 				{SaveThread = null;}

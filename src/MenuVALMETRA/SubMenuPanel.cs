@@ -242,7 +242,9 @@ namespace MenuVALMETRA
             {
                 MenuItemClass it = (MenuItemClass)rows[i];
                 MenuStyleClass ist = it.Style != null ? it.Style : st;
-                int tw = (int)g.MeasureString(Label(it, i), ist.ItemFontSel.Font).Width + ist.ItemsLeftBrOffset
+                // строка рисуется шрифтом пункта или выбранного пункта - ширина по большему
+                int tw = (int)Math.Max(g.MeasureString(Label(it, i), ist.ItemFontSel.Font).Width,
+                                       g.MeasureString(Label(it, i), ist.ItemFont.Font).Width) + ist.ItemsLeftBrOffset
                          + RowHeight(st) / 2 + 8 + (HasValue(it) ? it.ValueLength + 8 : 0);
                 w = Math.Max(w, tw);
             }

@@ -904,6 +904,7 @@ namespace SELVETIX
             MainForm.MForm.Device.LoadLastProject = chAutoLoad.Checked;
             MainForm.MForm.Device.LoadLastDevSettings = chAutoConnect.Checked;
             MainForm.MForm.Device.SaveSettings(menu.BaseMenuStyle);
+            menu.ReDraw();
             Visible = false;
         }
 

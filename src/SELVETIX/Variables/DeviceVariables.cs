@@ -217,6 +217,18 @@ namespace SELVETIX.Variables
 			return v + 1;
 		}
 
+		// Имя нового объекта без имени - как у уставок и трендов (PenClass.AddUst): первое свободное
+		// "<слово> N", начиная с N = число объектов + 1
+		private static string NewName(ArrayList list, string word)
+		{
+			for (int n = list.Count + 1; ; n++)
+			{
+				bool used = false;
+				foreach (NamesClass o in list) if (o.Name == word + " " + n.ToString()) used = true;
+				if (!used) return word + " " + n.ToString();
+			}
+		}
+
 		public PeriferalsClass AddPeriferal(string name)
 		{
 			PeriferalsClass p = new PeriferalsClass(this, name);
@@ -234,6 +246,7 @@ namespace SELVETIX.Variables
 			lock (Pen.SyncRoot)
 			{
 				p.Index = NextIndex(Pen);
+				if (name.Length == 0) p.Name = NewName(Pen, "Перо");
 				Pen.Add(p);
 			}
 			return p;
@@ -245,6 +258,7 @@ namespace SELVETIX.Variables
 			lock (Event.SyncRoot)
 			{
 				e.Index = NextIndex(Event);
+				if (name.Length == 0) e.Name = NewName(Event, "Событие");
 				Event.Add(e);
 			}
 			return e;
@@ -267,6 +281,7 @@ namespace SELVETIX.Variables
 			lock (Report.SyncRoot)
 			{
 				r.Index = NextIndex(Report);
+				if (name.Length == 0) r.Name = NewName(Report, "Отчёт");
 				Report.Add(r);
 			}
 			return r;
@@ -278,6 +293,7 @@ namespace SELVETIX.Variables
 			lock (Screen.SyncRoot)
 			{
 				s.Index = NextIndex(Screen);
+				if (name.Length == 0) s.Name = NewName(Screen, "Экран");
 				Screen.Add(s);
 			}
 			return s;

@@ -359,11 +359,11 @@ namespace SELVETIX.Variables
             }
         }
 
-        public void AddData(int type, int i)
+        public void AddData(int i, int type)
         {
             lock (this)
             {
-                // The first argument is not used. Pens are picked by their position in
+                // The second argument is not used. Pens are picked by their position in
                 // ParentDevice.Pen, and the same pen may be added more than once.
                 if ((i < 0) || (i >= ParentDevice.Pen.Count))
                     return;

@@ -1,0 +1,326 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using MenuVALMETRA;
+using SELVETIX.Variables;
+using Xunit;
+
+namespace SELVETIX.Tests
+{
+	// Конфигурация в папке проекта, настройки регистратора, пароли, профили - через пункты меню
+	public class JobsBTests : IClassFixture<RecorderFixture>, IDisposable
+	{
+		private readonly RecorderFixture rec;
+		private readonly List<string> dirs = new List<string>();
+		private DialogResult[] answers;        // ответы диалогам по порядку
+		private int answered;
+		private readonly List<string> captions = new List<string>();
+
+		public JobsBTests(RecorderFixture rec)
+		{
+			this.rec = rec;
+		}
+
+		public void Dispose()
+		{
+			foreach (string d in dirs)
+				if (Directory.Exists(d)) Directory.Delete(d, true);
+		}
+
+		private string TempDir()
+		{
+			string d = Path.Combine(Path.GetTempPath(), "selvetix-" + Guid.NewGuid().ToString("N"));
+			dirs.Add(d);
+			return d;
+		}
+
+		private static void Press(Control c, Keys key)
+		{
+			typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic)
+				.Invoke(c, new object[] { new KeyEventArgs(key) });
+		}
+
+		private static MenuItemClass Item(SubMenuPanel panel, string name)
+		{
+			for (int i = 0; i < panel.ItemsCount; i++)
+				if (panel.GetItem(i).Name == name) return panel.GetItem(i);
+			return null;
+		}
+
+		// Выбор пункта по тексту и Enter в окно; возвращает подменю пункта
+		private static SubMenuPanel Choose(MainForm form, SubMenuPanel panel, string name)
+		{
+			MenuItemClass item = Item(panel, name);
+			panel.SelectedIndex = panel.ItemsCount;
+			for (int i = 0; i < panel.ItemsCount; i++)
+				if (panel.GetItem(i) == item) panel.SelectedIndex = i;
+			Press(form, Keys.Enter);
+			return item == null ? null : item.NextPanel;
+		}
+
+		// Ввод текста в строке пункта (EditBox и Enter)
+		private static void Edit(MainForm form, SubMenuPanel panel, string name, string text)
+		{
+			Choose(form, panel, name);
+			Assert.True(form.EditBox.Visible);
+			form.EditBox.Text = text;
+			Press(form.EditBox, Keys.Enter);
+		}
+
+		// Выполняет open, отвечая на его модальные диалоги (MessageBox, выбор папки) по порядку
+		private void Answer(Action open, params DialogResult[] answers)
+		{
+			this.answers = answers;
+			answered = 0;
+			using (Timer timer = new Timer())
+			{
+				timer.Interval = 50;
+				timer.Tick += new EventHandler(OnTimer);
+				timer.Start();
+				open();
+			}
+			Assert.Equal(answers.Length, answered);
+		}
+
+		private void OnTimer(object sender, EventArgs e)
+		{
+			foreach (Form f in Application.OpenForms)
+				if (f.Visible && f.Modal && (f.GetType().Name == "MessageBoxForm" || f.GetType().Name == "DialogForm") && (answered < answers.Length))
+				{
+					captions.Add(f.Text);
+					f.DialogResult = answers[answered++];
+					return;
+				}
+		}
+
+		private MainForm Form()
+		{
+			MainForm form = new MainForm();
+			form.Show();
+			form.Device.ComId = rec.ComId;
+			form.Device.DevAddress = RecorderFixture.Address;
+			// файл настроек программы пишется рядом с ProgrammDir
+			form.Device.ProgrammDir = TempDir();
+			return form;
+		}
+
+		private static SubMenuPanel Settings(MainForm form)
+		{
+			return Choose(form, form.SelvetixMenu.menu.BaseNode, "Настройки");
+		}
+
+		[Fact]
+		public void ConfigurationSavedNewAndLoadedBackThroughMenu()
+		{
+			using (MainForm form = Form())
+			{
+				DeviceVariables dev = form.Device;
+				string dir = TempDir();
+				dev.ProjectsDir = dir;
+				dev.Set_DeviceName("Котельная 3");
+				dev.AddPen("Т котла");
+				dev.AddEvent("Насос");
+				dev.AddProfile("Зима");
+				dev.AddEventObject(1, 0);
+				SubMenuPanel settings = Settings(form);
+
+				Answer(delegate { Choose(form, settings, "Сохранить конфигурацию как..."); }, DialogResult.OK, DialogResult.Yes);
+				Assert.True(File.Exists(Path.Combine(dir, "Device.selvetix")));
+				Assert.Equal("SELVETIX -[" + dir + "]", form.Text);
+
+				// новая конфигурация - пустая, в папке Projects программы
+				Answer(delegate { Choose(form, settings, "Создать новую конфигурацию"); }, DialogResult.OK, DialogResult.Yes);
+				Assert.Equal(new[] { 0, 0, 0 }, new[] { dev.Pen.Count, dev.Event.Count, dev.Profile.Count });
+				Assert.Equal("", dev.Get_strEventObject());
+				Assert.True(File.Exists(Path.Combine(dev.ProgrammDir, "Projects", "Device.selvetix")));
+
+				Answer(delegate { Choose(form, settings, "Загрузить конфигурацию"); }, DialogResult.OK, DialogResult.Yes);
+				dev.oCOM.Close();
+				Assert.Equal(new[] { "Котельная 3", "Т котла", "Насос", "Зима", "Насос" },
+					new[] { form.DeviceLabel.Text, ((PenClass)dev.Pen[0]).Name, ((EventClass)dev.Event[0]).Name, ((ProfileClass)dev.Profile[0]).Name, dev.Get_strEventObject() });
+				Assert.Equal("SELVETIX -[" + dir + "]", form.Text);
+				Assert.Equal("на связи - " + rec.PortName + " / 9600 / адрес 1", form.DevInfoLabel.Text);
+				Assert.False(form.InfoLabel.Visible);
+			}
+		}
+
+		[Fact]
+		public void FolderWithoutProjectKeepsConfigurationAndTellsWhy()
+		{
+			using (MainForm form = Form())
+			{
+				form.Device.ProjectsDir = TempDir();
+				Directory.CreateDirectory(form.Device.ProjectsDir);
+				form.Device.AddPen("Т котла");
+
+				Answer(delegate { Choose(form, Settings(form), "Загрузить конфигурацию"); }, DialogResult.OK, DialogResult.Yes);
+				form.Device.oCOM.Close();
+				Assert.Single(form.Device.Pen);
+				Assert.True(form.InfoLabel.Visible);
+				Assert.StartsWith("Файл прибора не найден", form.InfoLabel.Text);
+			}
+		}
+
+		[Fact]
+		public void RecorderSettingsEditedThroughTheirItems()
+		{
+			using (MainForm form = Form())
+			{
+				DeviceVariables dev = form.Device;
+				dev.ZavNumber = "460777";
+				dev.AddPen("Т котла");
+				dev.AddEvent("Насос");
+				dev.AddScreen("Обзор");
+				dev.AddScreen("Котёл");
+				SubMenuPanel device = Choose(form, Settings(form), "Настройки регистратора");
+				Assert.Equal(new[] { "SELVETIX-46", "460777" }, new[] { Item(device, "Тип прибора:").GetValStr(), Item(device, "Зав. номер:").GetValStr() });
+
+				SubMenuPanel reg = Choose(form, device, "Параметры регистрации");
+				Choose(form, reg, "Запуск по времени:");
+				form.dateTimePicker1.Value = DateTime.Today.AddHours(6.5);
+				Press(form.dateTimePicker1, Keys.Enter);
+				Assert.Equal(new TimeSpan(6, 30, 0), dev.onTime);
+				Press(form, Keys.Escape);
+
+				// стартовый экран выбирается из имён экранов
+				Choose(form, device, "Стартовый экран");
+				Assert.Equal(new object[] { "Обзор", "Котёл" }, ToArray(form.comboBox1.Items));
+				form.comboBox1.SelectedIndex = 1;
+				Press(form.comboBox1, Keys.Enter);
+				Choose(form, device, "Период переключения экранов     ");
+				form.comboBox1.SelectedIndex = 2;
+				Press(form.comboBox1, Keys.Enter);
+				Assert.Equal(new[] { "Котёл", "30 сек" }, new[] { dev.Getstr_StartScreen(), dev.Getstr_ScreenScroll() });
+
+				// сигнал выключения дисплея - из окна выбора данных: перо, затем событие
+				SubMenuPanel off = Choose(form, device, "Выключение дисплея");
+				Choose(form, off, "Сигнал:");
+				Menu.AddDiskrDataForm dlg = form.SelvetixMenu.AddDiskrForm;
+				Assert.True(dlg.Visible);
+				dlg.Refresh();
+				Press(dlg, Keys.Down);
+				Press(dlg, Keys.Right);
+				Press(dlg, Keys.Enter);
+				Assert.False(dlg.Visible);
+				Assert.Equal("Насос", Item(off, "Сигнал:").GetValStr());
+				Press(form, Keys.Escape);
+
+				SubMenuPanel eth = Choose(form, device, "Настройки Ethernet");
+				Edit(form, eth, "IP адрес:", "10.1.2.30");
+				Assert.Equal("10.1.2.30", dev.Get_IPaddress());
+			}
+		}
+
+		private static object[] ToArray(ComboBox.ObjectCollection items)
+		{
+			object[] a = new object[items.Count];
+			items.CopyTo(a, 0);
+			return a;
+		}
+
+		[Fact]
+		public void PasswordEditedInUserRow()
+		{
+			using (MainForm form = Form())
+			{
+				DeviceVariables dev = form.Device;
+				dev.Users.Add(new Identify_User_class.UserClass(dev, "Администратор", "1234"));
+				dev.Users.Add(new Identify_User_class.UserClass(dev, "Оператор", "1111"));
+				SubMenuPanel users = Choose(form, Settings(form), "Пользователи и пароли");
+				Assert.Equal("1111", Item(users, "Оператор").GetValStr());
+
+				Edit(form, users, "Оператор", "2222");
+				Assert.Equal(new[] { "1234", "2222" },
+					new[] { ((Identify_User_class.UserClass)dev.Users[0]).Password, ((Identify_User_class.UserClass)dev.Users[1]).Password });
+				Assert.False(form.EditBox.Visible);
+			}
+		}
+
+		[Fact]
+		public void FullProfileListRefusesMoreAndShowsTheRestAfterDelete()
+		{
+			using (MainForm form = Form())
+			{
+				DeviceVariables dev = form.Device;
+				SubMenuPanel list = Choose(form, form.SelvetixMenu.menu.BaseNode, "Профили");
+				for (int i = 0; i < dev.MaxProfileCount; i++)
+					dev.AddProfile("П" + i.ToString());
+				list.Redraw();
+				Answer(delegate { Choose(form, list, "Добавить..."); }, DialogResult.OK);
+				Assert.Equal(dev.MaxProfileCount, dev.Profile.Count);
+
+				SubMenuPanel props = Choose(form, list, "П0");
+				Answer(delegate { Choose(form, props, "Удалить профиль "); }, DialogResult.Yes);
+				List<string> rows = new List<string>();
+				for (int i = 0; i < list.ItemsCount; i++)
+					if (list.GetItem(i).Visible) rows.Add(list.GetItem(i).Name);
+				Assert.Equal(new[] { "П1", "П2", "П3", "П4", "П5", "П6", "П7", "П8", "П9" }, rows);
+			}
+		}
+
+		// Реле «Насос» платы DIO-2 из recorder.dat
+		private static PeriferalsClass.Channal_class Relay(DeviceVariables dev)
+		{
+			foreach (PeriferalsClass p in dev.Periferals)
+				foreach (PeriferalsClass.Channal_class c in p.Channal)
+					if ((c.Type == 2) && (c.Name == "Насос")) return c;
+			return null;
+		}
+
+		[Fact]
+		public void ProfileValuesEditedShownLoadedIntoRecorderAndDeleted()
+		{
+			using (MainForm form = Form())
+			{
+				DeviceVariables dev = form.Device;
+				Assert.Equal(0, dev.LoadCOMProject());
+				SubMenuPanel list = Choose(form, form.SelvetixMenu.menu.BaseNode, "Профили");
+				Choose(form, list, "Добавить...");
+				Choose(form, list, "Добавить...");
+				Assert.Equal(2, dev.Profile.Count);
+
+				list.SelectedIndex = 0;
+				Press(form, Keys.Enter);
+				SubMenuPanel props = list.GetItem(0).NextPanel;
+				Edit(form, props, "Имя профиля: ", "Зима");
+				Edit(form, Choose(form, props, "Уставки "), "Т котла/Перегрев", "80");
+				Press(form, Keys.Escape);
+				Edit(form, Choose(form, props, "Тренды "), "Т котла/Быстрый рост", "7.5");
+				Press(form, Keys.Escape);
+				SubMenuPanel relays = Choose(form, props, "Реле ");
+				// ошибка в формуле - предупреждение, формула всё же сохраняется
+				Answer(delegate { Edit(form, relays, "Плата DIO-2/Насос", "D1 +"); }, DialogResult.OK);
+				Assert.Equal(Constants_Enums.WarningCaption, captions[0]);
+				Edit(form, relays, "Плата DIO-2/Насос", "D1&D2");
+				Press(form, Keys.Escape);
+				Edit(form, Choose(form, props, "События "), "Насос включён", "!D1");
+				Press(form, Keys.Escape);
+
+				PenClass.UstClass ust = (PenClass.UstClass)((PenClass)dev.Pen[0]).Ust[0];
+				PeriferalsClass.Channal_class relay = Relay(dev);
+				EventClass ev = (EventClass)dev.Event[1];
+				Assert.Equal(95, ust.Value);
+				Answer(delegate { Choose(form, props, "Отобразить профиль "); }, DialogResult.Yes, DialogResult.OK);
+				Assert.Equal(new object[] { "Зима", 80.0, 7.5, "D1&D2", "!D1" }, new object[] { ((ProfileClass)dev.Profile[0]).Name, ust.Value,
+					((PenClass.TrendClass)((PenClass)dev.Pen[0]).Trend[0]).Value, relay.Calc, ev.Calc });
+
+				Answer(delegate { Choose(form, props, "Загрузить профиль "); }, DialogResult.Yes, DialogResult.OK);
+				Assert.Equal("Загрузка параметров завершена.", form.InfoLabel.Text);
+				Assert.Equal(0, form.progressBar.Value);
+
+				// удалённый профиль уносит свои значения из объектов
+				Answer(delegate { Choose(form, props, "Удалить профиль "); }, DialogResult.Yes);
+				Assert.Equal("", ((ProfileClass)dev.Profile[0]).Name);
+				Assert.Single(ust.ProfileValues);
+				Assert.True(list.Visible && list.Focused);
+
+				// прибор хранит записанные значения профиля
+				Assert.Equal(0, dev.LoadCOMProject());
+				Assert.Equal(new object[] { 80.0, "D1&D2", "!D1" }, new object[] { ((PenClass.UstClass)((PenClass)dev.Pen[0]).Ust[0]).Value,
+					Relay(dev).Calc, ((EventClass)dev.Event[1]).Calc });
+			}
+		}
+	}
+}
