@@ -12,5 +12,5 @@ dotnet build SELVETIX.csproj
 python3 stubs/recorder.py & rec=$!
 trap 'kill $rec' EXIT
 # программа читает список портов при старте: ждём, пока имитатор создаст свой порт
-while [ ! -e /dev/ttyUSB0 ]; do sleep 0.2; done
+while [ ! -e /dev/ttyUSB0 ]; do kill -0 $rec; sleep 0.2; done
 $x mono bin/Debug/net48/SELVETIX.exe
