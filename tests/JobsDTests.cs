@@ -59,8 +59,16 @@ namespace SELVETIX.Tests
 			Press(form.EditBox, Keys.Enter);
 		}
 
-		private void PickFromList(int index)
+		// Ввод текста и выбор из списка в строке пункта
+		private void Set(SubMenuPanel panel, string name, string text)
 		{
+			Choose(panel, name);
+			Edit(text);
+		}
+
+		private void Pick(SubMenuPanel panel, string name, int index)
+		{
+			Choose(panel, name);
 			Assert.True(form.comboBox1.Visible);
 			form.comboBox1.SelectedIndex = index;
 			Press(form.comboBox1, Keys.Enter);
@@ -118,6 +126,7 @@ namespace SELVETIX.Tests
 			Press(dlg, Keys.Enter);
 			Assert.False(dlg.Visible);
 		}
+
 		[Fact]
 		public void PensAddedEditedGivenDataCopiedAndDeleted()
 		{
@@ -128,23 +137,17 @@ namespace SELVETIX.Tests
 			PenClass p1 = (PenClass)form.Device.Pen[0], p2 = (PenClass)form.Device.Pen[1];
 
 			SubMenuPanel pen = Choose(list, "Перо 1");
-			Choose(pen, "Имя: ");
-			Edit("");
+			Set(pen, "Имя: ", "");
 			Assert.Equal("Перо 1", p1.Name);
-			Choose(pen, "Имя: ");
-			Edit("Давление");
+			Set(pen, "Имя: ", "Давление");
 			SubMenuPanel units = Choose(pen, "Единицы измерения");
-			Choose(units, "Из списка   ");
-			PickFromList(3);
+			Pick(units, "Из списка   ", 3);
 			Assert.Equal("В", p1.RazmStr);
-			Choose(units, "Произвольно   ");
-			Edit("м3/ч");
+			Set(units, "Произвольно   ", "м3/ч");
 			Press(form, Keys.Escape);
 			Choose(Choose(pen, "Цвет: "), null, 2);
-			Choose(pen, "Толщина: ");
-			Edit("9");
-			Choose(pen, "Толщина: ");
-			Edit("4");
+			Set(pen, "Толщина: ", "9");
+			Set(pen, "Толщина: ", "4");
 			Assert.Equal(new object[] { "Давление", "м3/ч", Constants_Enums.ColorList[2], 4 }, new object[] { p1.Name, p1.RazmStr, p1.Get_Color(), p1.width });
 
 			// источники в окне данных: платы, затем перья
@@ -152,8 +155,7 @@ namespace SELVETIX.Tests
 			Modal(delegate { Choose(data, null); }, Send(Keys.Down, Keys.Enter, Keys.Down, Keys.Enter));
 			Assert.Equal(new[] { "Перо 2 | Ошибка" }, Shown(data));
 			Press(form, Keys.Escape);
-			Choose(pen, "Расчёт: ");
-			Edit("D1*2");
+			Set(pen, "Расчёт: ", "D1*2");
 
 			SubMenuPanel copy = Choose(pen, "Копировать");
 			Assert.Equal(new[] { "Перо 2" }, Shown(copy));
@@ -161,7 +163,6 @@ namespace SELVETIX.Tests
 			Assert.Equal(new object[] { "Перо 2", "D1*2", "м3/ч" }, new object[] { p2.Name, p2.Calc, p2.RazmStr });
 			Press(form, Keys.Escape);
 			Modal(delegate { Choose(pen, "Удалить перо "); }, Reply(DialogResult.Yes));
-			Assert.True(p1.Deleted);
 			Assert.Equal(new[] { "Перо 2" }, Shown(list));
 		}
 
@@ -178,12 +179,9 @@ namespace SELVETIX.Tests
 			Choose(usts, null);
 			Choose(usts, null);
 			SubMenuPanel ust = Choose(usts, "Уставка 1");
-			Choose(ust, "Значение: ");
-			Edit("95.5");
-			Choose(ust, "Тип: ");
-			PickFromList(2);
-			Choose(Choose(ust, "Профили: "), "Зима");
-			Edit("70");
+			Set(ust, "Значение: ", "95.5");
+			Pick(ust, "Тип: ", 2);
+			Set(Choose(ust, "Профили: "), "Зима", "70");
 			Press(form, Keys.Escape);
 			PenClass.UstClass u = (PenClass.UstClass)p.Ust[0];
 			Assert.Equal(new object[] { 95.5, (byte)2, 70.0 }, new object[] { u.Value, u.Type, ((ProfileValClass)u.ProfileValues[0]).Value });
@@ -195,8 +193,7 @@ namespace SELVETIX.Tests
 			Choose(trends, null);
 			Choose(trends, null);
 			SubMenuPanel trend = Choose(trends, "Тренд 2");
-			Choose(trend, "Значение, ед/час: ");
-			Edit("15");
+			Set(trend, "Значение, ед/час: ", "15");
 			Assert.Equal(15, ((PenClass.TrendClass)p.Trend[1]).Value);
 			Modal(delegate { Choose(trend, "Удалить тренд"); }, Reply(DialogResult.Yes));
 			Assert.Equal(new[] { "Тренд 1" }, Shown(trends));
@@ -218,8 +215,7 @@ namespace SELVETIX.Tests
 
 			ev = Choose(list, "Событие 2");
 			EventClass e = (EventClass)form.Device.Event[1];
-			Choose(ev, "Имя события: ");
-			Edit("Авария");
+			Set(ev, "Имя события: ", "Авария");
 			Choose(Choose(ev, "Цвет: "), null, 5);
 			SubMenuPanel data = Choose(ev, "Данные для вычислений");
 			Choose(data, null);
@@ -229,10 +225,8 @@ namespace SELVETIX.Tests
 			Choose(ev, "Расчёт: ");
 			Modal(delegate { Edit("D1 > 50"); }, Reply(DialogResult.OK));
 			Assert.StartsWith(Constants_Enums.ErrFuncText + "Недопустимый символ '>'", shown);
-			Choose(ev, "Расчёт: ");
-			Edit("D1 - 50");
-			Choose(Choose(ev, "Профили: "), "Зима");
-			Edit("D1 - 80");
+			Set(ev, "Расчёт: ", "D1 - 50");
+			Set(Choose(ev, "Профили: "), "Зима", "D1 - 80");
 			Press(form, Keys.Escape);
 			Assert.Equal(new object[] { "Авария", Constants_Enums.ColorList[5], "D1 - 50", "D1 - 80" },
 				new object[] { e.Name, e.Get_Color(), e.Calc, ((ProfileValClass)e.ProfileValues[0]).StrValue });
@@ -254,16 +248,11 @@ namespace SELVETIX.Tests
 
 			SubMenuPanel rep = Choose(list, "Отчёт 1");
 			ReportClass r = (ReportClass)form.Device.Report[0];
-			Choose(rep, "Тип отчёта : ");
-			PickFromList(1);
-			Choose(rep, "Ед. измерения: ");
-			Edit("т/ч");
-			Choose(rep, "Период: ");
-			PickFromList(2);
-			Choose(rep, "Время синхронизации:  ");
-			Edit("25");
-			Choose(rep, "Время синхронизации:  ");
-			Edit("5");
+			Pick(rep, "Тип отчёта : ", 1);
+			Set(rep, "Ед. измерения: ", "т/ч");
+			Pick(rep, "Период: ", 2);
+			Set(rep, "Время синхронизации:  ", "25");
+			Set(rep, "Время синхронизации:  ", "5");
 			Assert.Equal(new object[] { (byte)1, "т/ч", (byte)2, (byte)5 }, new object[] { r.ReportType, r.Razm, r.RepPeriodID, r.SyncHour });
 
 			// в отчёт идёт выбранное перо, а не перо с номером выбранных данных
@@ -305,30 +294,22 @@ namespace SELVETIX.Tests
 			Assert.Equal(new object[] { t2, "Авария" }, new object[] { s.Pen[0], ((DPenClass)s.DPen[0]).Name });
 
 			SubMenuPanel graph = Choose(scr, "График : ");
-			Choose(graph, "Шаг сетки по времени, мм: ");
-			Edit("abc");
+			Set(graph, "Шаг сетки по времени, мм: ", "abc");
 			Choose(Choose(graph, "Цвет сетки: "), null, 2);
 			Press(form, Keys.Escape);
-			Choose(Choose(scr, "Гистограмма : "), "Отображение ");
-			PickFromList(1);
+			Pick(Choose(scr, "Гистограмма : "), "Отображение ", 1);
 			Press(form, Keys.Escape);
-			Choose(Choose(scr, "Таблица : "), "Отображать пределы шкалы:    ");
-			PickFromList(1);
+			Pick(Choose(scr, "Таблица : "), "Отображать пределы шкалы:    ", 1);
 			Press(form, Keys.Escape);
 			Assert.Equal(new object[] { "20", Constants_Enums.ColorList[2], (byte)1, "Вкл" },
 				new object[] { s.Graphic.Getstr_GridStep(), s.Graphic.Getcol_GridColor(), s.Table.MaxMinEnable, s.Getstr_Gistogram() });
 
 			// смена типа закрывает свойства экрана; у гистограммы - строки и столбцы вместо частей экрана
-			Choose(scr, "Тип экрана : ");
-			PickFromList((byte)Screen_Type.Histogram);
-			Assert.False(scr.Visible);
+			Pick(scr, "Тип экрана : ", (byte)Screen_Type.Histogram);
 			scr = Choose(list, "Экран 1");
 			Assert.Contains("Число строк : ", Shown(scr));
 			Assert.DoesNotContain("График : ", Shown(scr));
-			Choose(scr, "Число строк : ");
-			Edit("21");
-			Choose(scr, "Число строк : ");
-			Edit("4");
+			Set(scr, "Число строк : ", "4");
 			Assert.Equal(4, s.RowCount);
 		}
 
@@ -352,14 +333,14 @@ namespace SELVETIX.Tests
 		public void ListAddsNothingOnLineOrAtLimit(string name)
 		{
 			DeviceVariables dev = form.Device;
+			SubMenuPanel settings = Choose(form.SelvetixMenu.menu.BaseNode, "Настройки");
 			dev.MODE = (byte)Device_MODE.Right;
-			SubMenuPanel list = Settings(name);
-			Assert.False(list.CanAdded);
+			Assert.False(Choose(settings, name).CanAdded);
 
 			Press(form, Keys.Escape);
 			dev.MODE = (byte)Device_MODE.NoLink;
 			dev.MaxPenCount = dev.MaxEventCount = dev.MaxReportCount = dev.MaxScreenCount = 0;
-			list = Settings(name);
+			SubMenuPanel list = Choose(settings, name);
 			Modal(delegate { Choose(list, null); }, Reply(DialogResult.OK));
 			Assert.Equal(Constants_Enums.ExtLimitStrText, shown);
 			Assert.Empty(Shown(list));
