@@ -311,6 +311,9 @@ namespace SELVETIX.Tests
 			Assert.DoesNotContain("График : ", Shown(scr));
 			Set(scr, "Число строк : ", "4");
 			Assert.Equal(4, s.RowCount);
+
+			Modal(delegate { Choose(scr, "Удалить экран "); }, Reply(DialogResult.Yes));
+			Assert.Equal(new[] { "Экран 2" }, Shown(list));
 		}
 
 		// Объект без имени получает первое свободное "<слово> N" с N от числа объектов + 1

@@ -318,7 +318,7 @@ namespace Menu
                     panel.GetItem(9).Visible = true;
                     panel.GetItem(10).Visible = false;
                     panel.GetItem(11).Visible = false;
-                    panel.GetItem(12).Visible = false;
+                    panel.GetItem(12).Visible = true;
                     break;
                 case (byte)Screen_Type.Histogram:
                     panel.GetItem(2).Visible = false;
@@ -331,7 +331,7 @@ namespace Menu
                     panel.GetItem(9).Visible = false;
                     panel.GetItem(10).Visible = true;
                     panel.GetItem(11).Visible = true;
-                    panel.GetItem(12).Visible = false;
+                    panel.GetItem(12).Visible = true;
                     break;
                 case (byte)Screen_Type.Table:
                     panel.GetItem(2).Visible = false;
@@ -344,7 +344,7 @@ namespace Menu
                     panel.GetItem(9).Visible = false;
                     panel.GetItem(10).Visible = false;
                     panel.GetItem(11).Visible = false;
-                    panel.GetItem(12).Visible = false;
+                    panel.GetItem(12).Visible = true;
                     break;
             }
             // This runs after the type switch, so in Device_MODE.Right these items stay hidden
