@@ -4,6 +4,7 @@ using System.IO;
 using MenuVALMETRA;
 using SELVETIX.Variables;
 using Xunit;
+using static SELVETIX.Tests.MenuDriver;
 
 namespace SELVETIX.Tests
 {
@@ -29,13 +30,6 @@ namespace SELVETIX.Tests
 			foreach( string d in dirs )
 				if( Directory.Exists( d ) )
 					Directory.Delete( d, true );
-		}
-
-		private string TempDir()
-		{
-			string d = Path.Combine( Path.GetTempPath(), "selvetix-" + Guid.NewGuid().ToString( "N" ) );
-			dirs.Add( d );
-			return d;
 		}
 
 		// Все файлы папки проекта: относительный путь -> содержимое
@@ -80,7 +74,7 @@ namespace SELVETIX.Tests
 			scr.Set_Type( (byte)Screen_Type.Table );
 			dev.Users.Add( new Identify_User_class.UserClass( dev, "Оператор", "1234" ) );
 			dev.AddEventObject( 1, 0 );
-			string first = TempDir(), second = TempDir();
+			string first = TempDir( dirs ), second = TempDir( dirs );
 
 			Assert.True( dev.SaveProject( first, true ) );
 			DeviceVariables loaded = new DeviceVariables();
@@ -109,7 +103,7 @@ namespace SELVETIX.Tests
 			DeviceVariables dev = new DeviceVariables();
 			dev.AddPen( "Перо 1" );
 			dev.AddPen( "Перо 2" );
-			string dir = TempDir();
+			string dir = TempDir( dirs );
 			Assert.True( dev.SaveProject( dir, true ) );
 			dev.Pen.RemoveAt( 0 );
 			Assert.True( dev.SaveProject( dir, true ) );
@@ -125,7 +119,7 @@ namespace SELVETIX.Tests
 		{
 			DeviceVariables dev = new DeviceVariables();
 			dev.AddPen( "Перо 1" );
-			string dir = TempDir();
+			string dir = TempDir( dirs );
 			Directory.CreateDirectory( dir );
 
 			Assert.False( dev.LoadProject( dir, false ) );
@@ -223,13 +217,6 @@ namespace SELVETIX.Tests
 			return dev;
 		}
 
-		private string TempDir()
-		{
-			string d = Path.Combine( Path.GetTempPath(), "selvetix-" + Guid.NewGuid().ToString( "N" ) );
-			dirs.Add( d );
-			return d;
-		}
-
 		[Fact]
 		public void SavedToRecorderIsReadBack()
 		{
@@ -254,7 +241,7 @@ namespace SELVETIX.Tests
 
 			DeviceVariables back = Device();
 			Assert.Equal( 0, back.LoadCOMProject() );
-			string a = TempDir(), b = TempDir();
+			string a = TempDir( dirs ), b = TempDir( dirs );
 			Assert.True( dev.SaveProject( a, true ) );
 			Assert.True( back.SaveProject( b, true ) );
 			Assert.Equal( DeviceVariablesTests.Files( a ), DeviceVariablesTests.Files( b ) );

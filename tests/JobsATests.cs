@@ -7,28 +7,13 @@ using System.Windows.Forms;
 using MenuVALMETRA;
 using SELVETIX.Variables;
 using Xunit;
+using static SELVETIX.Tests.MenuDriver;
 
 namespace SELVETIX.Tests
 {
 	// Запуск и меню, настройки программы, проверка связи, чтение и запись настроек, поиск плат
 	public class JobsATests
 	{
-		private DialogResult[] answers;        // ответы на MessageBox по порядку
-		private int answered;
-
-		private static void Press(Control c, Keys key)
-		{
-			typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic)
-				.Invoke(c, new object[] { new KeyEventArgs(key) });
-		}
-
-		private static void Choose(MainForm form, SubMenuPanel panel, string name)
-		{
-			for (int i = 0; i < panel.ItemsCount; i++)
-				if (panel.GetItem(i).Name == name) panel.SelectedIndex = i;
-			Press(form, Keys.Enter);
-		}
-
 		private static T Field<T>(object o, string name)
 		{
 			return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
@@ -42,28 +27,9 @@ namespace SELVETIX.Tests
 		}
 
 		// Выполняет open, отвечая на показанные им MessageBox ответами answers
-		private void Answer(Action open, params DialogResult[] answers)
+		private static void Answer(Action open, params DialogResult[] answers)
 		{
-			this.answers = answers;
-			answered = 0;
-			using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer())
-			{
-				timer.Interval = 50;
-				timer.Tick += new EventHandler(OnTimer);
-				timer.Start();
-				open();
-			}
-			Assert.Equal(answers.Length, answered);
-		}
-
-		private void OnTimer(object sender, EventArgs e)
-		{
-			foreach (Form f in Application.OpenForms)
-				if (f.Visible && (f.GetType().Name == "MessageBoxForm") && (answered < answers.Length))
-				{
-					f.DialogResult = answers[answered++];
-					return;
-				}
+			Assert.Equal(answers.Length, AnswerForms(open, f => f.GetType().Name == "MessageBoxForm", Array.ConvertAll(answers, Result)));
 		}
 
 		// Открывает диалог ConnectDev пунктом «Проверка связи», выполняет в нём work и закрывает

@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using System.Windows.Forms;
 using MenuVALMETRA;
 using SELVETIX.Variables;
 using Xunit;
+using static SELVETIX.Tests.MenuDriver;
 
 namespace SELVETIX.Tests
 {
@@ -14,8 +14,6 @@ namespace SELVETIX.Tests
 	{
 		private readonly RecorderFixture rec;
 		private readonly List<string> dirs = new List<string>();
-		private DialogResult[] answers;        // ответы диалогам по порядку
-		private int answered;
 		private readonly List<string> captions = new List<string>();
 
 		public JobsBTests(RecorderFixture rec)
@@ -27,19 +25,6 @@ namespace SELVETIX.Tests
 		{
 			foreach (string d in dirs)
 				if (Directory.Exists(d)) Directory.Delete(d, true);
-		}
-
-		private string TempDir()
-		{
-			string d = Path.Combine(Path.GetTempPath(), "selvetix-" + Guid.NewGuid().ToString("N"));
-			dirs.Add(d);
-			return d;
-		}
-
-		private static void Press(Control c, Keys key)
-		{
-			typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic)
-				.Invoke(c, new object[] { new KeyEventArgs(key) });
 		}
 
 		private static MenuItemClass Item(SubMenuPanel panel, string name)
@@ -72,27 +57,8 @@ namespace SELVETIX.Tests
 		// Выполняет open, отвечая на его модальные диалоги (MessageBox, выбор папки) по порядку
 		private void Answer(Action open, params DialogResult[] answers)
 		{
-			this.answers = answers;
-			answered = 0;
-			using (Timer timer = new Timer())
-			{
-				timer.Interval = 50;
-				timer.Tick += new EventHandler(OnTimer);
-				timer.Start();
-				open();
-			}
-			Assert.Equal(answers.Length, answered);
-		}
-
-		private void OnTimer(object sender, EventArgs e)
-		{
-			foreach (Form f in Application.OpenForms)
-				if (f.Visible && f.Modal && (f.GetType().Name == "MessageBoxForm" || f.GetType().Name == "DialogForm") && (answered < answers.Length))
-				{
-					captions.Add(f.Text);
-					f.DialogResult = answers[answered++];
-					return;
-				}
+			Assert.Equal(answers.Length, AnswerForms(open, f => f.Modal && (f.GetType().Name == "MessageBoxForm" || f.GetType().Name == "DialogForm"),
+				Array.ConvertAll(answers, a => (Action<Form>)delegate (Form f) { captions.Add(f.Text); f.DialogResult = a; })));
 		}
 
 		private MainForm Form()
@@ -102,7 +68,7 @@ namespace SELVETIX.Tests
 			form.Device.ComId = rec.ComId;
 			form.Device.DevAddress = RecorderFixture.Address;
 			// файл настроек программы пишется рядом с ProgrammDir
-			form.Device.ProgrammDir = TempDir();
+			form.Device.ProgrammDir = TempDir(dirs);
 			return form;
 		}
 
@@ -117,7 +83,7 @@ namespace SELVETIX.Tests
 			using (MainForm form = Form())
 			{
 				DeviceVariables dev = form.Device;
-				string dir = TempDir();
+				string dir = TempDir(dirs);
 				dev.ProjectsDir = dir;
 				dev.Set_DeviceName("Котельная 3");
 				dev.AddPen("Т котла");
@@ -151,7 +117,7 @@ namespace SELVETIX.Tests
 		{
 			using (MainForm form = Form())
 			{
-				form.Device.ProjectsDir = TempDir();
+				form.Device.ProjectsDir = TempDir(dirs);
 				Directory.CreateDirectory(form.Device.ProjectsDir);
 				form.Device.AddPen("Т котла");
 

@@ -1,9 +1,9 @@
 using System;
-using System.Reflection;
 using System.Windows.Forms;
 using MenuVALMETRA;
 using SELVETIX.Variables;
 using Xunit;
+using static SELVETIX.Tests.MenuDriver;
 
 namespace SELVETIX.Tests
 {
@@ -11,9 +11,7 @@ namespace SELVETIX.Tests
 	public class JobsCTests : IDisposable
 	{
 		private readonly MainForm form = new MainForm();
-		private DialogResult answer;           // ответ на MessageBox
 		private string shown;                  // текст показанного MessageBox
-		private Timer timer;
 
 		public JobsCTests()
 		{
@@ -23,12 +21,6 @@ namespace SELVETIX.Tests
 		public void Dispose()
 		{
 			form.Dispose();
-		}
-
-		private static void Press(Control c, Keys key)
-		{
-			typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic)
-				.Invoke(c, new object[] { new KeyEventArgs(key) });
 		}
 
 		// Выбор пункта по тексту (или по номеру) и Enter в окно; возвращает открытую им панель
@@ -47,13 +39,6 @@ namespace SELVETIX.Tests
 			return Choose(Choose(form.SelvetixMenu.menu.BaseNode, "Настройки"), name);
 		}
 
-		private void Edit(string text)
-		{
-			Assert.True(form.EditBox.Visible);
-			form.EditBox.Text = text;
-			Press(form.EditBox, Keys.Enter);
-		}
-
 		private void PickFromList(int index)
 		{
 			Assert.True(form.comboBox1.Visible);
@@ -64,26 +49,8 @@ namespace SELVETIX.Tests
 		// Выполняет action, отвечая answer на MessageBox, который оно покажет; текст - в shown
 		private void Answer(DialogResult answer, Action action)
 		{
-			this.answer = answer;
 			shown = null;
-			timer = new Timer();
-			timer.Interval = 50;
-			timer.Tick += new EventHandler(OnTimer);
-			timer.Start();
-			action();
-			timer.Dispose();
-		}
-
-		private void OnTimer(object sender, EventArgs e)
-		{
-			foreach (Form f in Application.OpenForms)
-				if (f.Visible && (f.GetType().Name == "MessageBoxForm"))
-				{
-					timer.Stop();
-					shown = (string)f.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(f);
-					f.DialogResult = answer;
-					return;
-				}
+			AnswerForms(action, f => f.GetType().Name == "MessageBoxForm", delegate (Form f) { shown = MessageText(f); f.DialogResult = answer; });
 		}
 
 		// Окно выбора данных: Enter - в колонку данных, Down x down, Enter - выбор
@@ -97,14 +64,6 @@ namespace SELVETIX.Tests
 				Press(dlg, Keys.Down);
 			Press(dlg, Keys.Enter);
 			Assert.False(dlg.Visible);
-		}
-
-		private static string[] Shown(SubMenuPanel panel)
-		{
-			System.Collections.Generic.List<string> names = new System.Collections.Generic.List<string>();
-			for (int i = 0; i < panel.ItemsCount; i++)
-				if (panel.GetItem(i).Visible) names.Add(panel.GetItem(i).Name);
-			return names.ToArray();
 		}
 
 		private PeriferalsClass Board(params string[] types)
@@ -126,9 +85,9 @@ namespace SELVETIX.Tests
 			SubMenuPanel board = Choose(list, null, 1);
 			PeriferalsClass second = (PeriferalsClass)form.Device.Periferals[1];
 			Choose(board, "Имя : ");
-			Edit("AO");
+			Edit(form, "AO");
 			Choose(board, "Имя : ");
-			Edit("");
+			Edit(form, "");
 			Assert.Equal("AO", second.Name);
 
 			Choose(board, "Тип : ");
@@ -157,11 +116,11 @@ namespace SELVETIX.Tests
 			Assert.Contains("Копировать ", Shown(chan));
 
 			Choose(chan, "Диапазон макс. : ");
-			Edit("250");
+			Edit(form, "250");
 			Choose(chan, "Тип датчика : ");
 			PickFromList(6);
 			Choose(chan, "Количество усреднений : ");
-			Edit("0");
+			Edit(form, "0");
 			PeriferalsClass.Channal_class src = (PeriferalsClass.Channal_class)dio.Channal[0];
 			Assert.Equal(new object[] { 250.0, (byte)6, (byte)1 }, new object[] { src.DiapMax, src.typedat, src.Usr });
 			Assert.Contains("1-100", form.InfoLabel.Text);
@@ -194,11 +153,11 @@ namespace SELVETIX.Tests
 			Assert.Single(ch.Data);
 
 			Choose(relay, "Расчёт");
-			Edit("!D1 | D2");
+			Edit(form, "!D1 | D2");
 			Choose(relay, "Мажоритарная логика");
 			PickFromList(1);
 			Choose(Choose(relay, "Профили: "), null, 0);
-			Edit("D1 & 0");
+			Edit(form, "D1 & 0");
 			Assert.Equal(new[] { "!D1 | D2", "MAJOR", "D1 & 0" }, new[] { ch.Calc, ch.Get_sMajor(), ((ProfileValClass)ch.ProfileValues[0]).StrValue });
 		}
 
@@ -217,13 +176,13 @@ namespace SELVETIX.Tests
 			ChooseData(0);
 			Press(form, Keys.Escape);
 			Choose(pvi, "Расчёт : ");
-			Edit("(D1 + 1) * 50");
+			Edit(form, "(D1 + 1) * 50");
 			Choose(pvi, "Тип токового выхода : ");
 			PickFromList(2);
 			Choose(pvi, "Верх диап. преобразования : ");
-			Edit("20");
+			Edit(form, "20");
 			Choose(pvi, "Низ диап. преобразования : ");
-			Edit("abc");
+			Edit(form, "abc");
 
 			Assert.Equal("DIO | Дискр. вход 1", ((DPenClass)ch.Data[0]).Name);
 			Assert.Equal(new object[] { "(D1 + 1) * 50", "4-20 мА", 20.0, 0.0 }, new object[] { ch.Calc, ch.Get_SPVIType(), ch.dPH, ch.dPL });
@@ -238,12 +197,12 @@ namespace SELVETIX.Tests
 			PeriferalsClass.Channal_class ch = (PeriferalsClass.Channal_class)relay.ParentItem.ItemObject;
 
 			Choose(relay, "Расчёт");
-			Answer(DialogResult.OK, delegate { Edit("D1 +"); });
+			Answer(DialogResult.OK, delegate { Edit(form, "D1 +"); });
 			Assert.Equal(Constants_Enums.ErrFuncText + "Пропущен операнд (позиция 5)", shown);
 			Assert.Equal("D1 +", ch.Calc);
 
 			Choose(relay, "Расчёт");
-			Answer(DialogResult.OK, delegate { Edit("D1 + 1"); });
+			Answer(DialogResult.OK, delegate { Edit(form, "D1 + 1"); });
 			Assert.Null(shown);
 			Assert.Equal("D1 + 1", ch.Calc);
 		}

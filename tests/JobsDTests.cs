@@ -1,10 +1,9 @@
 using System;
-using System.Collections.Generic;
-using System.Reflection;
 using System.Windows.Forms;
 using MenuVALMETRA;
 using SELVETIX.Variables;
 using Xunit;
+using static SELVETIX.Tests.MenuDriver;
 
 namespace SELVETIX.Tests
 {
@@ -22,13 +21,6 @@ namespace SELVETIX.Tests
 		public void Dispose()
 		{
 			form.Dispose();
-		}
-
-		private static void Press(Control c, params Keys[] keys)
-		{
-			foreach (Keys key in keys)
-				typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic)
-					.Invoke(c, new object[] { new KeyEventArgs(key) });
 		}
 
 		// Выбор пункта по тексту (null - строка «Добавить...») или по номеру и Enter в окно;
@@ -52,18 +44,11 @@ namespace SELVETIX.Tests
 			return Choose(Choose(form.SelvetixMenu.menu.BaseNode, "Настройки"), name);
 		}
 
-		private void Edit(string text)
-		{
-			Assert.True(form.EditBox.Visible);
-			form.EditBox.Text = text;
-			Press(form.EditBox, Keys.Enter);
-		}
-
 		// Ввод текста и выбор из списка в строке пункта
 		private void Set(SubMenuPanel panel, string name, string text)
 		{
 			Choose(panel, name);
-			Edit(text);
+			Edit(form, text);
 		}
 
 		private void Pick(SubMenuPanel panel, string name, int index)
@@ -74,38 +59,12 @@ namespace SELVETIX.Tests
 			Press(form.comboBox1, Keys.Enter);
 		}
 
-		private static string[] Shown(SubMenuPanel panel)
-		{
-			List<string> names = new List<string>();
-			for (int i = 0; i < panel.ItemsCount; i++)
-				if (panel.GetItem(i).Visible) names.Add(panel.GetItem(i).Name);
-			return names.ToArray();
-		}
-
-		// Выполняет open; модальные окна, которые оно откроет, по очереди отдаются шагам steps
-		private void Modal(Action open, params Action<Form>[] steps)
-		{
-			int n = 0;
-			using (Timer timer = new Timer())
-			{
-				timer.Interval = 50;
-				timer.Tick += delegate
-				{
-					foreach (Form f in Application.OpenForms)
-						if (f.Visible && f.Modal && (n < steps.Length)) { steps[n++](f); return; }
-				};
-				timer.Start();
-				open();
-			}
-			Assert.Equal(steps.Length, n);
-		}
-
 		// Ответ на MessageBox; его текст - в shown
 		private Action<Form> Reply(DialogResult answer)
 		{
 			return delegate (Form f)
 			{
-				shown = (string)f.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(f);
+				shown = MessageText(f);
 				f.DialogResult = answer;
 			};
 		}
@@ -223,7 +182,7 @@ namespace SELVETIX.Tests
 			Assert.Equal(new[] { "Т котла | Значение" }, Shown(data));
 			Press(form, Keys.Escape);
 			Choose(ev, "Расчёт: ");
-			Modal(delegate { Edit("D1 > 50"); }, Reply(DialogResult.OK));
+			Modal(delegate { Edit(form, "D1 > 50"); }, Reply(DialogResult.OK));
 			Assert.StartsWith(Constants_Enums.ErrFuncText + "Недопустимый символ '>'", shown);
 			Set(ev, "Расчёт: ", "D1 - 50");
 			Set(Choose(ev, "Профили: "), "Зима", "D1 - 80");

@@ -1,29 +1,14 @@
-using System.Reflection;
 using System.Windows.Forms;
 using MenuVALMETRA;
 using SELVETIX.Variables;
 using Xunit;
+using static SELVETIX.Tests.MenuDriver;
 
 namespace SELVETIX.Tests
 {
 	// Главное окно так, как его строит программа: меню, редакторы значений, поиск плат
 	public class MainFormTests
 	{
-		// Клавиша так, как её получает обработчик KeyDown элемента
-		private static void Press(Control c, Keys key)
-		{
-			typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic)
-				.Invoke(c, new object[] { new KeyEventArgs(key) });
-		}
-
-		// Выбор пункта панели по тексту и Enter в окно
-		private static void Choose(MainForm form, SubMenuPanel panel, string name)
-		{
-			for (int i = 0; i < panel.ItemsCount; i++)
-				if (panel.GetItem(i).Name == name) panel.SelectedIndex = i;
-			Press(form, Keys.Enter);
-		}
-
 		// Главное меню → Настройки → Настройки регистратора
 		private static SubMenuPanel OpenDeviceSettings(MainForm form)
 		{
