@@ -199,9 +199,14 @@ namespace SELVETIX.Tests
 			using (MainForm form = Form(rec))
 			{
 				SubMenuPanel root = form.SelvetixMenu.menu.BaseNode;
-				Answer(delegate { Choose(form, root, "Чтение настроек"); }, DialogResult.Yes);
-				Thread t = form.SelvetixMenu.LoadThread;
-				Assert.Equal(new[] { false, true, false, false, false }, Active(root));
+				Thread t;
+				// поток чтения ждёт порт, пока проверяется серое меню
+				lock (form.Device.oCOM)
+				{
+					Answer(delegate { Choose(form, root, "Чтение настроек"); }, DialogResult.Yes);
+					t = form.SelvetixMenu.LoadThread;
+					Assert.Equal(new[] { false, true, false, false, false }, Active(root));
+				}
 
 				Wait(t);
 				Assert.Equal(new[] { true, true, true, true, true }, Active(root));
@@ -218,9 +223,14 @@ namespace SELVETIX.Tests
 			using (MainForm form = Form(rec))
 			{
 				SubMenuPanel root = form.SelvetixMenu.menu.BaseNode;
-				Answer(delegate { Choose(form, root, "Чтение настроек"); }, DialogResult.Yes);
-				Thread t = form.SelvetixMenu.LoadThread;
-				Answer(delegate { Choose(form, root, "Чтение настроек"); }, DialogResult.Yes, DialogResult.OK);
+				Thread t;
+				// поток чтения ждёт порт, пока его не прервут
+				lock (form.Device.oCOM)
+				{
+					Answer(delegate { Choose(form, root, "Чтение настроек"); }, DialogResult.Yes);
+					t = form.SelvetixMenu.LoadThread;
+					Answer(delegate { Choose(form, root, "Чтение настроек"); }, DialogResult.Yes, DialogResult.OK);
+				}
 
 				Wait(t);
 				Assert.Null(form.SelvetixMenu.LoadThread);
@@ -237,9 +247,14 @@ namespace SELVETIX.Tests
 			{
 				SubMenuPanel root = form.SelvetixMenu.menu.BaseNode;
 				form.Device.Set_DeviceName("Котельная 5");
-				Answer(delegate { Choose(form, root, "Запись настроек"); }, DialogResult.Yes);
-				Thread t = form.SelvetixMenu.SaveThread;
-				Assert.Equal(new[] { false, false, false, true, false }, Active(root));
+				Thread t;
+				// поток записи ждёт порт, пока проверяется серое меню
+				lock (form.Device.oCOM)
+				{
+					Answer(delegate { Choose(form, root, "Запись настроек"); }, DialogResult.Yes);
+					t = form.SelvetixMenu.SaveThread;
+					Assert.Equal(new[] { false, false, false, true, false }, Active(root));
+				}
 
 				Wait(t);
 				Assert.Equal(new[] { true, true, true, true, true }, Active(root));
