@@ -380,17 +380,15 @@ namespace SELVETIX.Variables
 		/// </summary>
 		public void Set_DeviceTime(DateTime val)
 		{
-			bool opened = false;
+			// порт, открытый здесь, здесь же и закрывается
+			bool opened = oCOM.stop;
 			try
 			{
-				if (oCOM.stop)
+				if (!OpenPort())
 				{
-					if ((ComId >= Constants_Enums.ComPort.Length) || !oCOM.Open(Constants_Enums.ComPort[ComId], Constants_Enums.ComSpeed[OutCOM_BaudRate], 1000))
-					{
-						SendError("Ошибка открытия порта. Время прибора не установлено.");
-						return;
-					}
-					opened = true;
+					opened = false;
+					SendError("Ошибка открытия порта. Время прибора не установлено.");
+					return;
 				}
 				if (Threads.intCOM_thread.WriteParameters(":" + DevAddress.ToString() + ";38;000000;00;")
 					&& WriteDevPar("0004", val.ToString("dd.MM.yy HH:mm:ss"), "дата и время"))
