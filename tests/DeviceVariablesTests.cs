@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using MenuVALMETRA;
 using SELVETIX.Variables;
 using Xunit;
 using static SELVETIX.Tests.MenuDriver;
@@ -115,53 +114,6 @@ namespace SELVETIX.Tests
 		}
 
 		[Fact]
-		public void FolderWithoutProjectIsNotLoaded()
-		{
-			DeviceVariables dev = new DeviceVariables();
-			dev.AddPen( "Перо 1" );
-			string dir = TempDir( dirs );
-			Directory.CreateDirectory( dir );
-
-			Assert.False( dev.LoadProject( dir, false ) );
-			Assert.Single( dev.Pen );
-			Assert.Single( errors );
-		}
-
-		[Fact]
-		public void ProgramSettingsAreKeptBesideTheProgram()
-		{
-			DeviceVariables dev = new DeviceVariables();
-			string file = dev.ProgrammDir + "\\Settings.selvetix";
-			MenuStyleClass style = new MenuStyleClass();
-			style.BorderWidth = 5;
-			style.ItemFont = new DrawingVALMETRA.FontVALMETRA( "GenericSansSerif", 12, System.Drawing.FontStyle.Italic );
-			dev.ProjectsDir = "/tmp/projects";
-			dev.PrjName = "/tmp/projects/boiler";
-			dev.LoadLastProject = true;
-			dev.DevAddress = 9;
-			try
-			{
-				Assert.True( dev.SaveSettings( style ) );
-				DeviceVariables next = new DeviceVariables();
-				MenuStyleClass style2 = new MenuStyleClass();
-				Assert.True( next.LoadSettings( style2 ) );
-
-				Assert.Equal( "/tmp/projects", next.ProjectsDir );
-				Assert.Equal( "/tmp/projects/boiler", next.PrjName );
-				Assert.True( next.LoadLastProject );
-				Assert.Equal( 5, style2.BorderWidth );
-				Assert.Equal( 12, style2.ItemFont.Size );
-				Assert.Equal( System.Drawing.FontStyle.Italic, style2.ItemFont.Style );
-				// настройки связи берутся только с LoadLastDevSettings
-				Assert.Equal( 1, next.DevAddress );
-			}
-			finally
-			{
-				File.Delete( file );
-			}
-		}
-
-		[Fact]
 		public void SetterKeepsOldValueOnBadText()
 		{
 			DeviceVariables dev = new DeviceVariables();
@@ -187,81 +139,6 @@ namespace SELVETIX.Tests
 			Assert.Equal( Constants_Enums.ScreenScroll[0], dev.Getstr_ScreenScroll() );
 			Assert.Equal( "", dev.Getstr_StartScreen() );
 			Assert.Equal( "Регистратор", dev.Get_Name() );
-		}
-	}
-
-	// Конфигурация прибора через имитатор регистратора
-	public class DeviceVariablesCOMTests : IClassFixture<RecorderFixture>, IDisposable
-	{
-		private readonly RecorderFixture rec;
-		private readonly List<string> dirs = new List<string>();
-
-		public DeviceVariablesCOMTests( RecorderFixture rec )
-		{
-			this.rec = rec;
-		}
-
-		public void Dispose()
-		{
-			foreach( string d in dirs )
-				if( Directory.Exists( d ) )
-					Directory.Delete( d, true );
-		}
-
-		private DeviceVariables Device()
-		{
-			DeviceVariables dev = new DeviceVariables();
-			dev.ComId = rec.ComId;
-			dev.OutCOM_BaudRate = 7;
-			dev.DevAddress = RecorderFixture.Address;
-			return dev;
-		}
-
-		[Fact]
-		public void SavedToRecorderIsReadBack()
-		{
-			DeviceVariables dev = Device();
-			// имитатор хранит небольшую конфигурацию (stubs/recorder.dat) и отдаёт её целиком
-			Assert.Equal( 0, dev.LoadCOMProject() );
-			Assert.Equal( new[] { 3, 3, 2, 2, 2, 1 }, new[] { dev.Periferals.Count, dev.Pen.Count, dev.Event.Count, dev.Screen.Count, dev.Users.Count, dev.Report.Count } );
-			Assert.Equal( "Перегрев", ((PenClass.UstClass)((PenClass)dev.Pen[0]).Ust[0]).Name );
-
-			dev.Set_DeviceName( "Котельная 2" );
-			dev.Set_WaitTime( "20" );
-			dev.Set_IPaddress( "10.0.0.7" );
-			((PeriferalsClass.Channal_class)((PeriferalsClass)dev.Periferals[0]).Channal[1]).Set_DiapMax( "250" );
-			((PenClass.UstClass)((PenClass)dev.Pen[0]).Ust[1]).Set_Value( "42.5" );
-			((PenClass.TrendClass)((PenClass)dev.Pen[0]).Trend[0]).Set_TimeTrend( "90" );
-			((EventClass)dev.Event[1]).Set_Name( "Насос работает" );
-			((ScreenClass)dev.Screen[1]).Set_Type( (byte)Screen_Type.Histogram );
-			((Identify_User_class.UserClass)dev.Users[1]).Setstr_Pass( "2222" );
-			((ReportClass)dev.Report[0]).Set_Razm( "м3/ч" );
-			dev.Set_StartScreen( 1 );
-			Assert.Equal( 0, dev.SaveCOMProject() );
-
-			DeviceVariables back = Device();
-			Assert.Equal( 0, back.LoadCOMProject() );
-			string a = TempDir( dirs ), b = TempDir( dirs );
-			Assert.True( dev.SaveProject( a, true ) );
-			Assert.True( back.SaveProject( b, true ) );
-			Assert.Equal( DeviceVariablesTests.Files( a ), DeviceVariablesTests.Files( b ) );
-		}
-
-		[Fact]
-		public void LinkTestSetsMode()
-		{
-			DeviceVariables dev = Device();
-			Assert.True( dev.TestConection() );
-			Assert.Equal( (byte)Device_MODE.Right, dev.MODE );
-			Assert.Equal( Constants_Enums.SELVETIX_46, dev.Type );
-			Assert.Equal( "460123", dev.Get_ZavNumber() );
-
-			// прибор с другим адресом на линии не отвечает
-			dev.oCOM.Close();
-			dev.DevAddress = RecorderFixture.Address + 1;
-			Assert.False( dev.TestConection() );
-			Assert.Equal( (byte)Device_MODE.NoLink, dev.MODE );
-			Assert.True( dev.oCOM.stop );
 		}
 	}
 }

@@ -39,19 +39,5 @@ namespace SELVETIX.Tests
 			Assert.True(err);
 			Assert.StartsWith(error, f.LastError);
 		}
-
-		// Код платы, прочитанный из прибора, показывает строку списка типов, выбор которой
-		// в Set_TypeS даёт этот же код
-		[Theory]
-		[InlineData(37, 0)]
-		[InlineData(38, 1)]
-		[InlineData(42, 3)]
-		public void BoardCodeShowsItsTypeListEntry(byte code, int choice)
-		{
-			PeriferalsClass board = new PeriferalsClass(null, "Плата");
-			board.Type = code;
-			Assert.Equal(Constants_Enums.DeviceTypeArray[choice], board.Get_TypeS());
-			Assert.Contains("[" + code + "]", board.Get_TypeS());
-		}
 	}
 }

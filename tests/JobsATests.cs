@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Reflection;
@@ -12,8 +13,16 @@ using static SELVETIX.Tests.MenuDriver;
 namespace SELVETIX.Tests
 {
 	// Запуск и меню, настройки программы, проверка связи, чтение и запись настроек, поиск плат
-	public class JobsATests
+	public class JobsATests : IDisposable
 	{
+		private readonly List<string> dirs = new List<string>();
+
+		public void Dispose()
+		{
+			foreach (string d in dirs)
+				if (Directory.Exists(d)) Directory.Delete(d, true);
+		}
+
 		private static T Field<T>(object o, string name)
 		{
 			return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
@@ -24,12 +33,6 @@ namespace SELVETIX.Tests
 			foreach (Form f in Application.OpenForms)
 				if (f.Visible && (f is T)) return (T)f;
 			return null;
-		}
-
-		// Выполняет open, отвечая на показанные им MessageBox ответами answers
-		private static void Answer(Action open, params DialogResult[] answers)
-		{
-			Assert.Equal(answers.Length, AnswerForms(open, f => f.GetType().Name == "MessageBoxForm", Array.ConvertAll(answers, Result)));
 		}
 
 		// Открывает диалог ConnectDev пунктом «Проверка связи», выполняет в нём work и закрывает
@@ -76,15 +79,6 @@ namespace SELVETIX.Tests
 			return a;
 		}
 
-		private static MainForm Form(RecorderFixture rec)
-		{
-			MainForm form = new MainForm();
-			form.Show();
-			form.Device.ComId = rec.ComId;
-			form.Device.DevAddress = RecorderFixture.Address;
-			return form;
-		}
-
 		[Fact]
 		public void ArrowsEscAndMouseMoveThroughMenuAndValuesShow()
 		{
@@ -114,14 +108,8 @@ namespace SELVETIX.Tests
 				Press(form, Keys.Enter);
 				Choose(form, settings, "Настройки регистратора");
 				MenuItemClass name = settings.GetItem(2).NextPanel.GetItem(0);
-				Bitmap bmp = new Bitmap(form.MenuPanel.Width, form.MenuPanel.Height);
-				form.MenuPanel.DrawToBitmap(bmp, new Rectangle(Point.Empty, bmp.Size));
 				Assert.Equal("Регистратор", name.GetValStr());
-				int n = 0;
-				for (int x = name.ValRect.Left; x < name.ValRect.Right; x++)
-					for (int y = name.ValRect.Top; y < name.ValRect.Bottom; y++)
-						if (bmp.GetPixel(x, y).ToArgb() == form.SelvetixMenu.menu.BaseMenuStyle.ItemFontSelValColor.ToArgb()) n++;
-				Assert.True(n > 0);
+				Assert.True(CountPixels(Shot(form.MenuPanel), name.ValRect, form.SelvetixMenu.menu.BaseMenuStyle.ItemFontSelValColor) > 0);
 			}
 		}
 
@@ -138,8 +126,13 @@ namespace SELVETIX.Tests
 					form.SelvetixMenu.ExecuteProperties();
 					ProgProperties dlg = Shown<ProgProperties>();
 					Field<ComboBox>(dlg, "ItemFontSize").SelectedIndex = 6;
+					Field<ComboBox>(dlg, "ItemFontStyle").SelectedIndex = 1;
 					Field<ComboBox>(dlg, "BorderWidth").SelectedIndex = 4;
+					Field<Infragistics.Win.UltraWinEditors.UltraColorPicker>(dlg, "MenuColor").Color = Color.Khaki;
 					Field<TextBox>(dlg, "PrjDir").Text = "/tmp/selvetix-projects";
+					Field<CheckBox>(dlg, "chAutoLoad").Checked = true;
+					form.Device.PrjName = "/tmp/selvetix-projects/boiler";
+					form.Device.DevAddress = 9;
 					// образец меняется сразу, меню программы - по OK
 					Assert.Equal(14, dlg.TestMenu.BaseMenuStyle.ItemFont.Size);
 					Assert.Equal(10, form.SelvetixMenu.menu.BaseMenuStyle.ItemFont.Size);
@@ -151,7 +144,10 @@ namespace SELVETIX.Tests
 				{
 					form.Show();
 					MenuStyleClass style = form.SelvetixMenu.menu.BaseMenuStyle;
-					Assert.Equal(new object[] { 14f, 5, "/tmp/selvetix-projects" }, new object[] { style.ItemFont.Size, style.BorderWidth, form.Device.ProjectsDir });
+					Assert.Equal(new object[] { 14f, FontStyle.Italic, 5, Color.Khaki.ToArgb(), "/tmp/selvetix-projects", "/tmp/selvetix-projects/boiler", true },
+						new object[] { style.ItemFont.Size, style.ItemFont.Style, style.BorderWidth, form.MenuPanel.BackColor.ToArgb(), form.Device.ProjectsDir, form.Device.PrjName, form.Device.LoadLastProject });
+					// настройки связи берутся только с LoadLastDevSettings
+					Assert.Equal(1, form.Device.DevAddress);
 
 					// подменю шире по шрифту пунктов, когда он больше шрифта выбранного пункта
 					Choose(form, form.SelvetixMenu.menu.BaseNode, "Настройки");
@@ -172,21 +168,27 @@ namespace SELVETIX.Tests
 		public void LinkCheckShowsAnswerAndStatusLabel()
 		{
 			using (RecorderFixture rec = new RecorderFixture())
-			using (MainForm form = Form(rec))
+			using (MainForm form = Form(rec, dirs))
 			{
 				string[] answer = new string[2];
-				bool canFind = true;
+				byte[] mode = new byte[2];
+				bool canFind = true, closed = false;
 				InLinkDialog(form, delegate(ConnectDev dlg)
 				{
 					Field<ComboBox>(dlg, "SpeedBox").SelectedIndex = 7;
 					answer[0] = Test(dlg, RecorderFixture.Address + 1);
+					mode[0] = form.Device.MODE;
+					closed = form.Device.oCOM.stop;
 					canFind = Field<Button>(dlg, "FindBtn").Enabled;
 					answer[1] = Test(dlg, RecorderFixture.Address);
+					mode[1] = form.Device.MODE;
 				});
 				form.Device.oCOM.Close();
 
 				Assert.Equal(new[] { "Нет ответа от прибора", "Прибор ответил: SELVETIX-46 460123" }, answer);
+				Assert.Equal(new[] { (byte)Device_MODE.NoLink, (byte)Device_MODE.Right }, mode);
 				Assert.False(canFind);
+				Assert.True(closed);
 				Assert.Equal("на связи - " + rec.PortName + " / 115200 / адрес 1", form.DevInfoLabel.Text);
 				Assert.Equal(7, form.Device.OutCOM_BaudRate);
 			}
@@ -196,9 +198,13 @@ namespace SELVETIX.Tests
 		public void ReadGreysMenuOnLoadThreadAndRestoresItAfter()
 		{
 			using (RecorderFixture rec = new RecorderFixture())
-			using (MainForm form = Form(rec))
+			using (MainForm form = Form(rec, dirs))
 			{
 				SubMenuPanel root = form.SelvetixMenu.menu.BaseNode;
+				// интервал ожидания, который программа не разберёт: чтение насчитает одну ошибку
+				Assert.True(form.Device.oCOM.Open(rec.PortName, 9600, 1000));
+				Assert.True(Threads.intCOM_thread.WriteParameters(":1;38;000017;abc;"));
+				form.Device.oCOM.Close();
 				Thread t;
 				// поток чтения ждёт порт, пока проверяется серое меню
 				lock (form.Device.oCOM)
@@ -213,6 +219,7 @@ namespace SELVETIX.Tests
 				Assert.Null(form.SelvetixMenu.LoadThread);
 				Assert.Equal("Котельная 1", form.DeviceLabel.Text);
 				Assert.Equal(3, form.Device.Pen.Count);
+				Assert.Equal("Чтение настроек завершено. Ошибок: 1", form.InfoLabel.Text);
 			}
 		}
 
@@ -220,7 +227,7 @@ namespace SELVETIX.Tests
 		public void ReadStoppedByUserRestoresMenu()
 		{
 			using (RecorderFixture rec = new RecorderFixture())
-			using (MainForm form = Form(rec))
+			using (MainForm form = Form(rec, dirs))
 			{
 				SubMenuPanel root = form.SelvetixMenu.menu.BaseNode;
 				Thread t;
@@ -243,10 +250,25 @@ namespace SELVETIX.Tests
 		public void WriteGreysMenuOnSaveThreadAndRecorderKeepsWhatWasWritten()
 		{
 			using (RecorderFixture rec = new RecorderFixture())
-			using (MainForm form = Form(rec))
+			using (MainForm form = Form(rec, dirs))
 			{
 				SubMenuPanel root = form.SelvetixMenu.menu.BaseNode;
-				form.Device.Set_DeviceName("Котельная 5");
+				DeviceVariables dev = form.Device;
+				// имитатор хранит небольшую конфигурацию (stubs/recorder.dat) и отдаёт её целиком
+				Assert.Equal(0, dev.LoadCOMProject());
+				Assert.Equal(new[] { 3, 3, 2, 2, 2, 1 }, new[] { dev.Periferals.Count, dev.Pen.Count, dev.Event.Count, dev.Screen.Count, dev.Users.Count, dev.Report.Count });
+				Assert.Equal("Перегрев", ((PenClass.UstClass)((PenClass)dev.Pen[0]).Ust[0]).Name);
+				dev.Set_DeviceName("Котельная 5");
+				dev.Set_WaitTime("20");
+				dev.Set_IPaddress("10.0.0.7");
+				((PeriferalsClass.Channal_class)((PeriferalsClass)dev.Periferals[0]).Channal[1]).Set_DiapMax("250");
+				((PenClass.UstClass)((PenClass)dev.Pen[0]).Ust[1]).Set_Value("42.5");
+				((PenClass.TrendClass)((PenClass)dev.Pen[0]).Trend[0]).Set_TimeTrend("90");
+				((EventClass)dev.Event[1]).Set_Name("Насос работает");
+				((ScreenClass)dev.Screen[1]).Set_Type((byte)Screen_Type.Histogram);
+				((Identify_User_class.UserClass)dev.Users[1]).Setstr_Pass("2222");
+				((ReportClass)dev.Report[0]).Set_Razm("м3/ч");
+				dev.Set_StartScreen(1);
 				Thread t;
 				// поток записи ждёт порт, пока проверяется серое меню
 				lock (form.Device.oCOM)
@@ -259,9 +281,12 @@ namespace SELVETIX.Tests
 				Wait(t);
 				Assert.Equal(new[] { true, true, true, true, true }, Active(root));
 				Assert.Equal("Запись настроек завершена. Ошибок: 0", form.InfoLabel.Text);
-				form.Device.Set_DeviceName("Другое");
-				Assert.Equal(0, form.Device.LoadCOMProject());
-				Assert.Equal("Котельная 5", form.Device.Name);
+				// прочитанное из прибора совпадает с записанным файл в файл
+				string a = TempDir(dirs), b = TempDir(dirs);
+				Assert.True(dev.SaveProject(a, true));
+				Assert.Equal(0, dev.LoadCOMProject());
+				Assert.True(dev.SaveProject(b, true));
+				Assert.Equal(DeviceVariablesTests.Files(a), DeviceVariablesTests.Files(b));
 			}
 		}
 
@@ -269,19 +294,25 @@ namespace SELVETIX.Tests
 		public void SearchFromLinkDialogRunsOnFindThread()
 		{
 			using (RecorderFixture rec = new RecorderFixture())
-			using (MainForm form = Form(rec))
+			using (MainForm form = Form(rec, dirs))
 			{
+				DeviceVariables dev = form.Device;
+				PeriferalsClass old = dev.AddPeriferal("Старая плата");
 				InLinkDialog(form, delegate(ConnectDev dlg)
 				{
 					Test(dlg, RecorderFixture.Address);
 					Field<Button>(dlg, "FindBtn").PerformClick();
 				});
 				Wait(Threads.FindPeriferals_interface ?? new Thread(delegate() { }));
-				form.Device.oCOM.Close();
+				dev.oCOM.Close();
 
-				Assert.Equal(2, form.Device.FindState);
-				Assert.Equal(3, form.Device.Periferals.Count);
-				Assert.Equal("Найдено плат: 3", form.InfoLabel.Text);
+				// платы заменены теми, что ответили
+				Assert.True(old.Deleted);
+				Assert.Equal(new[] { "Плата AI-1", "Плата DIO-2", "Плата AO-3" },
+					new[] { ((PeriferalsClass)dev.Periferals[0]).Name, ((PeriferalsClass)dev.Periferals[1]).Name, ((PeriferalsClass)dev.Periferals[2]).Name });
+				Assert.Equal(3, dev.Periferals.Count);
+				Assert.Equal(2, ((PeriferalsClass)dev.Periferals[2]).Index);
+				Assert.Equal(new object[] { 2, 0, "Найдено плат: 3" }, new object[] { dev.FindState, dev.Progress, form.InfoLabel.Text });
 			}
 		}
 
@@ -291,7 +322,7 @@ namespace SELVETIX.Tests
 		{
 			MainForm form;
 			using (RecorderFixture rec = new RecorderFixture())
-				form = Form(rec);
+				form = Form(rec, dirs);
 			using (form)
 			{
 				SubMenuPanel root = form.SelvetixMenu.menu.BaseNode;

@@ -14,7 +14,6 @@ namespace SELVETIX.Tests
 	{
 		private readonly RecorderFixture rec;
 		private readonly List<string> dirs = new List<string>();
-		private readonly List<string> captions = new List<string>();
 
 		public JobsBTests(RecorderFixture rec)
 		{
@@ -34,53 +33,10 @@ namespace SELVETIX.Tests
 			return null;
 		}
 
-		// Выбор пункта по тексту и Enter в окно; возвращает подменю пункта
-		private static SubMenuPanel Choose(MainForm form, SubMenuPanel panel, string name)
-		{
-			MenuItemClass item = Item(panel, name);
-			panel.SelectedIndex = panel.ItemsCount;
-			for (int i = 0; i < panel.ItemsCount; i++)
-				if (panel.GetItem(i) == item) panel.SelectedIndex = i;
-			Press(form, Keys.Enter);
-			return item == null ? null : item.NextPanel;
-		}
-
-		// Ввод текста в строке пункта (EditBox и Enter)
-		private static void Edit(MainForm form, SubMenuPanel panel, string name, string text)
-		{
-			Choose(form, panel, name);
-			Assert.True(form.EditBox.Visible);
-			form.EditBox.Text = text;
-			Press(form.EditBox, Keys.Enter);
-		}
-
-		// Выполняет open, отвечая на его модальные диалоги (MessageBox, выбор папки) по порядку
-		private void Answer(Action open, params DialogResult[] answers)
-		{
-			Assert.Equal(answers.Length, AnswerForms(open, f => f.Modal && (f.GetType().Name == "MessageBoxForm" || f.GetType().Name == "DialogForm"),
-				Array.ConvertAll(answers, a => (Action<Form>)delegate (Form f) { captions.Add(f.Text); f.DialogResult = a; })));
-		}
-
-		private MainForm Form()
-		{
-			MainForm form = new MainForm();
-			form.Show();
-			form.Device.ComId = rec.ComId;
-			form.Device.DevAddress = RecorderFixture.Address;
-			// файл настроек программы пишется рядом с ProgrammDir
-			form.Device.ProgrammDir = TempDir(dirs);
-			return form;
-		}
-
-		private static SubMenuPanel Settings(MainForm form)
-		{
-			return Choose(form, form.SelvetixMenu.menu.BaseNode, "Настройки");
-		}
-
 		[Fact]
 		public void ConfigurationSavedNewAndLoadedBackThroughMenu()
 		{
-			using (MainForm form = Form())
+			using (MainForm form = Form(rec, dirs))
 			{
 				DeviceVariables dev = form.Device;
 				string dir = TempDir(dirs);
@@ -90,7 +46,9 @@ namespace SELVETIX.Tests
 				dev.AddEvent("Насос");
 				dev.AddProfile("Зима");
 				dev.AddEventObject(1, 0);
-				SubMenuPanel settings = Settings(form);
+				// плата релейных выходов: её код 38 - тот же, что у платы дискр. входов и реле
+				Answer(delegate { dev.AddPeriferal("Реле").Set_TypeS(2); }, DialogResult.Yes);
+				SubMenuPanel settings = Choose(form, form.SelvetixMenu.menu.BaseNode, "Настройки");
 
 				Answer(delegate { Choose(form, settings, "Сохранить конфигурацию как..."); }, DialogResult.OK, DialogResult.Yes);
 				Assert.True(File.Exists(Path.Combine(dir, "Device.selvetix")));
@@ -106,6 +64,7 @@ namespace SELVETIX.Tests
 				dev.oCOM.Close();
 				Assert.Equal(new[] { "Котельная 3", "Т котла", "Насос", "Зима", "Насос" },
 					new[] { form.DeviceLabel.Text, ((PenClass)dev.Pen[0]).Name, ((EventClass)dev.Event[0]).Name, ((ProfileClass)dev.Profile[0]).Name, dev.Get_strEventObject() });
+				Assert.Equal(Constants_Enums.DeviceTypeArray[2], ((PeriferalsClass)dev.Periferals[0]).Get_TypeS());
 				Assert.Equal("SELVETIX -[" + dir + "]", form.Text);
 				Assert.Equal("на связи - " + rec.PortName + " / 9600 / адрес 1", form.DevInfoLabel.Text);
 				Assert.False(form.InfoLabel.Visible);
@@ -115,13 +74,13 @@ namespace SELVETIX.Tests
 		[Fact]
 		public void FolderWithoutProjectKeepsConfigurationAndTellsWhy()
 		{
-			using (MainForm form = Form())
+			using (MainForm form = Form(rec, dirs))
 			{
 				form.Device.ProjectsDir = TempDir(dirs);
 				Directory.CreateDirectory(form.Device.ProjectsDir);
 				form.Device.AddPen("Т котла");
 
-				Answer(delegate { Choose(form, Settings(form), "Загрузить конфигурацию"); }, DialogResult.OK, DialogResult.Yes);
+				Answer(delegate { Settings(form, "Загрузить конфигурацию"); }, DialogResult.OK, DialogResult.Yes);
 				form.Device.oCOM.Close();
 				Assert.Single(form.Device.Pen);
 				Assert.True(form.InfoLabel.Visible);
@@ -132,7 +91,7 @@ namespace SELVETIX.Tests
 		[Fact]
 		public void RecorderSettingsEditedThroughTheirItems()
 		{
-			using (MainForm form = Form())
+			using (MainForm form = Form(rec, dirs))
 			{
 				DeviceVariables dev = form.Device;
 				dev.ZavNumber = "460777";
@@ -140,7 +99,7 @@ namespace SELVETIX.Tests
 				dev.AddEvent("Насос");
 				dev.AddScreen("Обзор");
 				dev.AddScreen("Котёл");
-				SubMenuPanel device = Choose(form, Settings(form), "Настройки регистратора");
+				SubMenuPanel device = Settings(form, "Настройки регистратора");
 				Assert.Equal(new[] { "SELVETIX-46", "460777" }, new[] { Item(device, "Тип прибора:").GetValStr(), Item(device, "Зав. номер:").GetValStr() });
 
 				SubMenuPanel reg = Choose(form, device, "Параметры регистрации");
@@ -155,26 +114,18 @@ namespace SELVETIX.Tests
 				Assert.Equal(new object[] { "Обзор", "Котёл" }, ToArray(form.comboBox1.Items));
 				form.comboBox1.SelectedIndex = 1;
 				Press(form.comboBox1, Keys.Enter);
-				Choose(form, device, "Период переключения экранов     ");
-				form.comboBox1.SelectedIndex = 2;
-				Press(form.comboBox1, Keys.Enter);
+				Pick(form, device, "Период переключения экранов     ", 2);
 				Assert.Equal(new[] { "Котёл", "30 сек" }, new[] { dev.Getstr_StartScreen(), dev.Getstr_ScreenScroll() });
 
 				// сигнал выключения дисплея - из окна выбора данных: перо, затем событие
 				SubMenuPanel off = Choose(form, device, "Выключение дисплея");
 				Choose(form, off, "Сигнал:");
-				Menu.AddDiskrDataForm dlg = form.SelvetixMenu.AddDiskrForm;
-				Assert.True(dlg.Visible);
-				dlg.Refresh();
-				Press(dlg, Keys.Down);
-				Press(dlg, Keys.Right);
-				Press(dlg, Keys.Enter);
-				Assert.False(dlg.Visible);
+				ChooseData(form, 1, 0);
 				Assert.Equal("Насос", Item(off, "Сигнал:").GetValStr());
 				Press(form, Keys.Escape);
 
 				SubMenuPanel eth = Choose(form, device, "Настройки Ethernet");
-				Edit(form, eth, "IP адрес:", "10.1.2.30");
+				Set(form, eth, "IP адрес:", "10.1.2.30");
 				Assert.Equal("10.1.2.30", dev.Get_IPaddress());
 			}
 		}
@@ -189,15 +140,15 @@ namespace SELVETIX.Tests
 		[Fact]
 		public void PasswordEditedInUserRow()
 		{
-			using (MainForm form = Form())
+			using (MainForm form = Form(rec, dirs))
 			{
 				DeviceVariables dev = form.Device;
 				dev.Users.Add(new Identify_User_class.UserClass(dev, "Администратор", "1234"));
 				dev.Users.Add(new Identify_User_class.UserClass(dev, "Оператор", "1111"));
-				SubMenuPanel users = Choose(form, Settings(form), "Пользователи и пароли");
+				SubMenuPanel users = Settings(form, "Пользователи и пароли");
 				Assert.Equal("1111", Item(users, "Оператор").GetValStr());
 
-				Edit(form, users, "Оператор", "2222");
+				Set(form, users, "Оператор", "2222");
 				Assert.Equal(new[] { "1234", "2222" },
 					new[] { ((Identify_User_class.UserClass)dev.Users[0]).Password, ((Identify_User_class.UserClass)dev.Users[1]).Password });
 				Assert.False(form.EditBox.Visible);
@@ -207,7 +158,7 @@ namespace SELVETIX.Tests
 		[Fact]
 		public void FullProfileListRefusesMoreAndShowsTheRestAfterDelete()
 		{
-			using (MainForm form = Form())
+			using (MainForm form = Form(rec, dirs))
 			{
 				DeviceVariables dev = form.Device;
 				SubMenuPanel list = Choose(form, form.SelvetixMenu.menu.BaseNode, "Профили");
@@ -238,7 +189,7 @@ namespace SELVETIX.Tests
 		[Fact]
 		public void ProfileValuesEditedShownLoadedIntoRecorderAndDeleted()
 		{
-			using (MainForm form = Form())
+			using (MainForm form = Form(rec, dirs))
 			{
 				DeviceVariables dev = form.Device;
 				Assert.Equal(0, dev.LoadCOMProject());
@@ -250,18 +201,17 @@ namespace SELVETIX.Tests
 				list.SelectedIndex = 0;
 				Press(form, Keys.Enter);
 				SubMenuPanel props = list.GetItem(0).NextPanel;
-				Edit(form, props, "Имя профиля: ", "Зима");
-				Edit(form, Choose(form, props, "Уставки "), "Т котла/Перегрев", "80");
+				Set(form, props, "Имя профиля: ", "Зима");
+				Set(form, Choose(form, props, "Уставки "), "Т котла/Перегрев", "80");
 				Press(form, Keys.Escape);
-				Edit(form, Choose(form, props, "Тренды "), "Т котла/Быстрый рост", "7.5");
+				Set(form, Choose(form, props, "Тренды "), "Т котла/Быстрый рост", "7.5");
 				Press(form, Keys.Escape);
 				SubMenuPanel relays = Choose(form, props, "Реле ");
 				// ошибка в формуле - предупреждение, формула всё же сохраняется
-				Answer(delegate { Edit(form, relays, "Плата DIO-2/Насос", "D1 +"); }, DialogResult.OK);
-				Assert.Equal(Constants_Enums.WarningCaption, captions[0]);
-				Edit(form, relays, "Плата DIO-2/Насос", "D1&D2");
+				Assert.StartsWith(Constants_Enums.ErrFuncText, Answer(delegate { Set(form, relays, "Плата DIO-2/Насос", "D1 +"); }, DialogResult.OK)[0]);
+				Set(form, relays, "Плата DIO-2/Насос", "D1&D2");
 				Press(form, Keys.Escape);
-				Edit(form, Choose(form, props, "События "), "Насос включён", "!D1");
+				Set(form, Choose(form, props, "События "), "Насос включён", "!D1");
 				Press(form, Keys.Escape);
 
 				PenClass.UstClass ust = (PenClass.UstClass)((PenClass)dev.Pen[0]).Ust[0];

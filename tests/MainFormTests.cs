@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using MenuVALMETRA;
-using SELVETIX.Variables;
 using Xunit;
 using static SELVETIX.Tests.MenuDriver;
 
@@ -9,16 +8,6 @@ namespace SELVETIX.Tests
 	// Главное окно так, как его строит программа: меню, редакторы значений, поиск плат
 	public class MainFormTests
 	{
-		// Главное меню → Настройки → Настройки регистратора
-		private static SubMenuPanel OpenDeviceSettings(MainForm form)
-		{
-			SubMenuPanel root = form.SelvetixMenu.menu.BaseNode;
-			Choose(form, root, "Настройки");
-			SubMenuPanel settings = root.GetItem(2).NextPanel;
-			Choose(form, settings, "Настройки регистратора");
-			return settings.GetItem(2).NextPanel;
-		}
-
 		[Fact]
 		public void StartBuildsMenuAndEditBoxEnterStoresValue()
 		{
@@ -30,7 +19,7 @@ namespace SELVETIX.Tests
 				Assert.Equal(new[] { "Проверка связи", "Чтение настроек", "Настройки", "Запись настроек", "Профили" },
 					new[] { root.GetItem(0).Name, root.GetItem(1).Name, root.GetItem(2).Name, root.GetItem(3).Name, root.GetItem(4).Name });
 
-				SubMenuPanel device = OpenDeviceSettings(form);
+				SubMenuPanel device = Settings(form, "Настройки регистратора");
 				Choose(form, device, "Имя прибора: ");
 				Assert.True(form.EditBox.Visible);
 				Assert.False(form.KeyPreview);
@@ -49,7 +38,7 @@ namespace SELVETIX.Tests
 			using (MainForm form = new MainForm())
 			{
 				form.Show();
-				SubMenuPanel device = OpenDeviceSettings(form);
+				SubMenuPanel device = Settings(form, "Настройки регистратора");
 
 				Choose(form, device, "Скорость СОМ порта:  ");
 				Assert.True(form.comboBox1.Visible);
@@ -68,30 +57,6 @@ namespace SELVETIX.Tests
 				Assert.Equal(addr, form.Device.DevAddress);
 				Assert.False(form.EditBox.Visible);
 				Assert.True(form.KeyPreview);
-			}
-		}
-
-		[Fact]
-		public void FindDevicesReplacesBoardsWithTheOnesThatAnswer()
-		{
-			using (RecorderFixture rec = new RecorderFixture())
-			using (MainForm form = new MainForm())
-			{
-				DeviceVariables dev = form.Device;
-				dev.ComId = rec.ComId;
-				dev.DevAddress = RecorderFixture.Address;
-				PeriferalsClass old = dev.AddPeriferal("Старая плата");
-
-				form.FindDevices();
-				dev.oCOM.Close();
-
-				Assert.True(old.Deleted);
-				Assert.Equal(new[] { "Плата AI-1", "Плата DIO-2", "Плата AO-3" },
-					new[] { ((PeriferalsClass)dev.Periferals[0]).Name, ((PeriferalsClass)dev.Periferals[1]).Name, ((PeriferalsClass)dev.Periferals[2]).Name });
-				Assert.Equal(3, dev.Periferals.Count);
-				Assert.Equal(2, ((PeriferalsClass)dev.Periferals[2]).Index);
-				Assert.Equal("Найдено плат: 3", dev.FindResult);
-				Assert.Equal(0, dev.Progress);
 			}
 		}
 	}

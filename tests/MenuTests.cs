@@ -2,6 +2,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using MenuVALMETRA;
 using Xunit;
+using static SELVETIX.Tests.MenuDriver;
 
 namespace SELVETIX.Tests
 {
@@ -35,24 +36,6 @@ namespace SELVETIX.Tests
 		{
 			panel.Size = new Size(400, 200);
 			return new MenuVALMETRA.MainMenu("Меню", panel, new Rectangle(5, 5, 390, 190));
-		}
-
-		// То, что панель показывает при отрисовке
-		private static Bitmap Shot(Control c)
-		{
-			Bitmap bmp = new Bitmap(c.Width, c.Height);
-			c.DrawToBitmap(bmp, new Rectangle(Point.Empty, c.Size));
-			return bmp;
-		}
-
-		private static int CountPixels(Bitmap bmp, Rectangle r, Color color)
-		{
-			int n = 0;
-			for (int x = r.Left; x < r.Right; x++)
-				for (int y = r.Top; y < r.Bottom; y++)
-					if (bmp.GetPixel(x, y).ToArgb() == color.ToArgb())
-						n++;
-			return n;
 		}
 
 		[Fact]

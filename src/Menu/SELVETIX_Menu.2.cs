@@ -255,7 +255,7 @@ namespace Menu
             // Units can be added only when MODE is 1.
             if (Device.MODE == 1) panel.CanAdded = true;
             else panel.CanAdded = false;
-            for (int i = 0; i < (panel.ItemsCount - 1); i++)
+            for (int i = 0; i < panel.ItemsCount; i++)
             {
                 panel.GetItem(i).Visible = false;
                 panel.GetItem(i).ItemObject = null;

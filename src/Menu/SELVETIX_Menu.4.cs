@@ -723,8 +723,8 @@ namespace Menu
         /// <param name="item">Элемент, к которому применяем функцию</param>
         private bool AddEvent(MenuVALMETRA.MenuItemClass item)
         {
-            // New events are allowed only below Device.MaxEventCount. The empty name gives each
-            // the next free "Событие N".
+            // New events are allowed only below Device.MaxEventCount. Each is created with an
+            // empty name.
             if (Device.Event.Count < Device.MaxEventCount)
             {
                 Device.AddEvent("");

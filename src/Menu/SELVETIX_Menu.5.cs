@@ -85,8 +85,8 @@ namespace Menu
 
         private bool AddReport(MenuItemClass item)
         {
-            // New reports are only allowed below Device.MaxReportCount. AddReport("") names the
-            // report with the next free "Отчёт N".
+            // New reports are only allowed below Device.MaxReportCount. AddReport("") creates the
+            // report with an empty name.
             if (Device.Report.Count < Device.MaxReportCount)
             {
                 Device.AddReport("");

@@ -694,7 +694,7 @@ namespace Menu
 			{
 				PeriferalsClass.Channal_class chan = (PeriferalsClass.Channal_class)RelayListPanel.SelectedItem.ItemObject;
 
-				for(int i = 0;i < panel.ItemsCount-1;i++)
+				for(int i = 0;i < panel.ItemsCount;i++)
 				{
 					panel.GetItem(i).Visible = false;
 					panel.GetItem(i).ItemObject = null;
@@ -872,7 +872,7 @@ namespace Menu
 			{
 				PeriferalsClass.Channal_class chan = (PeriferalsClass.Channal_class)PVIListPanel.SelectedItem.ItemObject;
 
-				for(int i = 0;i < panel.ItemsCount-1;i++)
+				for(int i = 0;i < panel.ItemsCount;i++)
 				{
 					panel.GetItem(i).Visible = false;
 					panel.GetItem(i).ItemObject = null;

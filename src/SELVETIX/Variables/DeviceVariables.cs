@@ -217,18 +217,6 @@ namespace SELVETIX.Variables
 			return v + 1;
 		}
 
-		// Имя нового объекта без имени - как у уставок и трендов (PenClass.AddUst): первое свободное
-		// "<слово> N", начиная с N = число объектов + 1
-		private static string NewName(ArrayList list, string word)
-		{
-			for (int n = list.Count + 1; ; n++)
-			{
-				bool used = false;
-				foreach (NamesClass o in list) if (o.Name == word + " " + n.ToString()) used = true;
-				if (!used) return word + " " + n.ToString();
-			}
-		}
-
 		public PeriferalsClass AddPeriferal(string name)
 		{
 			PeriferalsClass p = new PeriferalsClass(this, name);
@@ -246,7 +234,6 @@ namespace SELVETIX.Variables
 			lock (Pen.SyncRoot)
 			{
 				p.Index = NextIndex(Pen);
-				if (name.Length == 0) p.Name = NewName(Pen, "Перо");
 				Pen.Add(p);
 			}
 			return p;
@@ -258,7 +245,6 @@ namespace SELVETIX.Variables
 			lock (Event.SyncRoot)
 			{
 				e.Index = NextIndex(Event);
-				if (name.Length == 0) e.Name = NewName(Event, "Событие");
 				Event.Add(e);
 			}
 			return e;
@@ -281,7 +267,6 @@ namespace SELVETIX.Variables
 			lock (Report.SyncRoot)
 			{
 				r.Index = NextIndex(Report);
-				if (name.Length == 0) r.Name = NewName(Report, "Отчёт");
 				Report.Add(r);
 			}
 			return r;
@@ -293,7 +278,6 @@ namespace SELVETIX.Variables
 			lock (Screen.SyncRoot)
 			{
 				s.Index = NextIndex(Screen);
-				if (name.Length == 0) s.Name = NewName(Screen, "Экран");
 				Screen.Add(s);
 			}
 			return s;
@@ -905,7 +889,7 @@ namespace SELVETIX.Variables
 
 		/// <summary>
 		/// Запись настроек программы: папка проектов, флаги запуска, последний проект,
-		/// настройки связи и стиль меню
+		/// настройки связи, стиль и цвет фона меню
 		/// </summary>
 		public bool SaveSettings(MenuStyleClass style)
 		{
@@ -939,6 +923,7 @@ namespace SELVETIX.Variables
 				w.WriteLine(style.ItemsOffset.ToString());
 				w.WriteLine(style.ItemsBrOffset.ToString());
 				w.WriteLine(style.ItemsLeftBrOffset.ToString());
+				w.WriteLine(MainForm.MForm.MenuPanel.BackColor.ToArgb().ToString());
 			}
 			catch (Exception e)
 			{
@@ -957,7 +942,7 @@ namespace SELVETIX.Variables
 		}
 
 		/// <summary>
-		/// Чтение настроек программы (если файл есть) в переменные и в стиль меню.
+		/// Чтение настроек программы (если файл есть) в переменные, в стиль и цвет фона меню.
 		/// Настройки связи берутся только с LoadLastDevSettings.
 		/// </summary>
 		public bool LoadSettings(MenuStyleClass style)
@@ -1003,6 +988,7 @@ namespace SELVETIX.Variables
 				style.ItemsOffset = ReadInt(r, style.ItemsOffset);
 				style.ItemsBrOffset = ReadInt(r, style.ItemsBrOffset);
 				style.ItemsLeftBrOffset = ReadInt(r, style.ItemsLeftBrOffset);
+				MainForm.MForm.MenuPanel.BackColor = ReadColor(r, MainForm.MForm.MenuPanel.BackColor);
 			}
 			catch (Exception e)
 			{
@@ -1217,9 +1203,7 @@ namespace SELVETIX.Variables
 				if (!oCOM.Close())
 					SendError("Ошибка закрытия порта " + Constants_Enums.ComPort[ComId]);
 			}
-			if (err > 0)
-				Constants_Enums.SetErrorWrEvent(this, new ErrorEventArgs("Чтение настроек прибора: ошибок " + err.ToString(), 0));
-			Constants_Enums.SetEVENTEvent(this, new EVENTEventArgs("Чтение настроек завершено.", 0));
+			Constants_Enums.SetEVENTEvent(this, new EVENTEventArgs("Чтение настроек завершено. Ошибок: " + err.ToString(), 0));
 			return err;
 		}
 

@@ -413,14 +413,14 @@ namespace SELVETIX.Variables
 				oSR=new System.IO.StreamReader(NewPath+"\\Periferal.selvetix");
 				//читаем
 				Set_Name(oSR.ReadLine());
-				// Types is read before the type code because setting Type may overwrite Types for
-				// the three known codes.
+				// The code goes to pType past the Type setter, so the saved Types line stays: code 38
+				// fits two entries of DeviceTypeArray.
 				Types=oSR.ReadLine();
 				ReadStr=oSR.ReadLine();
 				r=StrToByte(ReadStr,out Res);
 				// Each numeric line is applied only if it parses. A bad line keeps the current
 				// value but still consumes its line, so later fields stay aligned.
-				if(Res==0) Type=r;
+				if(Res==0) pType=r;
 				
 				Set_Address(oSR.ReadLine());
 				ReadStr=oSR.ReadLine();
