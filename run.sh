@@ -6,7 +6,9 @@ cd "$(dirname "$0")"
 mkdir -p bin
 gcc -shared -fPIC -o bin/ptyfix.so stubs/ptyfix.c -ldl
 export MONO_IOMAP=all LD_PRELOAD="$PWD/bin/ptyfix.so"
-x=""; [ -n "$DISPLAY" ] || x="xvfb-run -a"
+# -noreset: без него Xvfb перезапускается, когда отключается последний клиент, и Mono под
+# нагрузкой не открывает дисплей (все тесты окон падают разом)
+x=""; [ -n "$DISPLAY" ] || x="xvfb-run -a -s -noreset"
 if [ "$1" = test ]; then exec $x dotnet test SELVETIX.slnx; fi
 dotnet build SELVETIX.csproj
 python3 stubs/recorder.py & rec=$!
