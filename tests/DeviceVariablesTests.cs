@@ -26,9 +26,7 @@ namespace SELVETIX.Tests
 		public void Dispose()
 		{
 			Constants_Enums.ErrorEvent -= OnError;
-			foreach( string d in dirs )
-				if( Directory.Exists( d ) )
-					Directory.Delete( d, true );
+			DeleteDirs( dirs );
 		}
 
 		// Все файлы папки проекта: относительный путь -> содержимое

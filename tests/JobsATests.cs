@@ -19,8 +19,7 @@ namespace SELVETIX.Tests
 
 		public void Dispose()
 		{
-			foreach (string d in dirs)
-				if (Directory.Exists(d)) Directory.Delete(d, true);
+			DeleteDirs(dirs);
 		}
 
 		private static T Field<T>(object o, string name)

@@ -22,8 +22,7 @@ namespace SELVETIX.Tests
 
 		public void Dispose()
 		{
-			foreach (string d in dirs)
-				if (Directory.Exists(d)) Directory.Delete(d, true);
+			DeleteDirs(dirs);
 		}
 
 		private static MenuItemClass Item(SubMenuPanel panel, string name)

@@ -170,6 +170,13 @@ namespace SELVETIX.Tests
 			dirs.Add(d);
 			return d;
 		}
+
+		// Удаляет папки, выданные TempDir
+		internal static void DeleteDirs(List<string> dirs)
+		{
+			foreach (string d in dirs)
+				if (Directory.Exists(d)) Directory.Delete(d, true);
+		}
 	}
 
 	// Главное окно, открытое на время каждого теста класса, без связи с прибором
