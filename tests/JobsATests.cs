@@ -213,11 +213,15 @@ namespace SELVETIX.Tests
 					Assert.Equal(new[] { false, true, false, false, false }, Active(root));
 				}
 
+				// меню и метку возвращает поток окна, не поток чтения
+				t.Join();
+				Assert.Equal(new[] { false, true, false, false, false }, Active(root));
 				Wait(t);
 				Assert.Equal(new[] { true, true, true, true, true }, Active(root));
 				Assert.Null(form.SelvetixMenu.LoadThread);
 				Assert.Equal("Котельная 1", form.DeviceLabel.Text);
 				Assert.Equal(3, form.Device.Pen.Count);
+				Assert.Equal(new[] { "D1", "D1" }, new[] { ((PenClass)form.Device.Pen[0]).Func.Function, ((ReportClass)form.Device.Report[0]).Func.Function });
 				Assert.Equal("Чтение настроек завершено. Ошибок: 1", form.InfoLabel.Text);
 			}
 		}
@@ -277,6 +281,8 @@ namespace SELVETIX.Tests
 					Assert.Equal(new[] { false, false, false, true, false }, Active(root));
 				}
 
+				t.Join();
+				Assert.Equal(new[] { false, false, false, true, false }, Active(root));
 				Wait(t);
 				Assert.Equal(new[] { true, true, true, true, true }, Active(root));
 				Assert.Equal("Запись настроек завершена. Ошибок: 0", form.InfoLabel.Text);

@@ -47,6 +47,8 @@ namespace SELVETIX.Tests
 				dev.AddEventObject(1, 0);
 				// плата релейных выходов: её код 38 - тот же, что у платы дискр. входов и реле
 				Answer(delegate { dev.AddPeriferal("Реле").Set_TypeS(2); }, DialogResult.Yes);
+				dev.AddPeriferal("AI").AddChannal("0");
+				((PeriferalsClass.Channal_class)((PeriferalsClass)dev.Periferals[1]).Channal[0]).Set_typecomp(2);
 				SubMenuPanel settings = Choose(form, form.SelvetixMenu.menu.BaseNode, "Настройки");
 
 				Answer(delegate { Choose(form, settings, "Сохранить конфигурацию как..."); }, DialogResult.OK, DialogResult.Yes);
@@ -64,6 +66,7 @@ namespace SELVETIX.Tests
 				Assert.Equal(new[] { "Котельная 3", "Т котла", "Насос", "Зима", "Насос" },
 					new[] { form.DeviceLabel.Text, ((PenClass)dev.Pen[0]).Name, ((EventClass)dev.Event[0]).Name, ((ProfileClass)dev.Profile[0]).Name, dev.Get_strEventObject() });
 				Assert.Equal(Constants_Enums.DeviceTypeArray[2], ((PeriferalsClass)dev.Periferals[0]).Get_TypeS());
+				Assert.Equal(2, ((PeriferalsClass.Channal_class)((PeriferalsClass)dev.Periferals[1]).Channal[0]).Get_typecomp());
 				Assert.Equal("SELVETIX -[" + dir + "]", form.Text);
 				Assert.Equal("на связи - " + rec.PortName + " / 9600 / адрес 1", form.DevInfoLabel.Text);
 				Assert.False(form.InfoLabel.Visible);

@@ -138,17 +138,17 @@ namespace Menu
       this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
       this.Text = "Выбор данных";
       this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.AccessMenuForm_KeyDown);
-      this.Paint += new System.Windows.Forms.PaintEventHandler(this.AccessMenuForm_Paint);
       this.ResumeLayout(false);
 
     }
 
     #region  Form Handlers 
     /// <summary>
-    /// Every repaint rebuilds both lists and returns to the source column. The data column is
-    /// filled for the first source only.
+    /// Rebuilds both lists and returns to the source column; called each time the form is shown,
+    /// not on repaint, so a redraw keeps the user's place. The data column is filled for the
+    /// first source only.
     /// </summary>
-    private void AccessMenuForm_Paint(object sender, System.Windows.Forms.PaintEventArgs e)
+    private void AccessMenuForm_Paint(object sender, System.EventArgs e)
     {
       DevList.Items.Clear(); ChanList.Items.Clear();
       // DevList order is fixed: pens first, then events (only if ShowEvent), then peripherals
@@ -370,7 +370,7 @@ namespace Menu
     #region Other functikons
     /// <summary>
     /// Stores the callback and the source filters, then keeps the form inside the main form's area
-    /// with a 5 px margin before showing it. The lists themselves are filled on the next Paint.
+    /// with a 5 px margin before showing it and filling the lists.
     /// </summary>
     public void ShowDialog(AddData_Handler AddData, bool ShowEvent, bool ShowDin)
     {
@@ -381,6 +381,7 @@ namespace Menu
       if (this.Location.Y + this.Height > SELVETIX.MainForm.MForm.Location.Y + SELVETIX.MainForm.MForm.ClientSize.Height) this.Location = new System.Drawing.Point(this.Location.X, SELVETIX.MainForm.MForm.Location.Y + SELVETIX.MainForm.MForm.ClientSize.Height - 5 - this.Height);
       if (this.Location.X + this.Width > SELVETIX.MainForm.MForm.Location.X + SELVETIX.MainForm.MForm.ClientSize.Width) this.Location = new System.Drawing.Point(SELVETIX.MainForm.MForm.Location.X + SELVETIX.MainForm.MForm.ClientSize.Width - 5 - this.Width, this.Location.Y);
       this.Show();
+      AccessMenuForm_Paint(this, EventArgs.Empty);
     }
 
     private void CancelBtn_Click(object sender, System.EventArgs e)

@@ -1059,8 +1059,7 @@ namespace Menu
                         item0.Visible = false;
                         item0.ExecuteItem = new MenuVALMETRA.Menu_ExecuteItem_Handler(this.ExecuteScreen);
                     }
-                    // The screen properties panel takes the title "Отчёт: ".
-                    ScreenPropertiesPanel = ScreenListPanel.GetItem(0).CreateNextPanel("Отчёт: ");
+                    ScreenPropertiesPanel = ScreenListPanel.GetItem(0).CreateNextPanel("Экран: ");
                     if (ScreenPropertiesPanel != null)
                     {
                         ScreenPropertiesPanel.Position = MenuVALMETRA.SubMenuPositionEnum.Intersect;
@@ -1329,11 +1328,10 @@ namespace Menu
                         item0.ValueLength = 120;
                         item0.ExecuteItem = new MenuVALMETRA.Menu_ExecuteItem_Handler(this.ExecuteUser);
                     }
-                    // The properties panel is built on EventListPanel item 0, the same item and
-                    // field used in the events region. This assignment replaces the
-                    // EventPropertiesPanel reference made there.
-                    EventPropertiesPanel = EventListPanel.GetItem(0).CreateNextPanel("Событие: ");
-                    if (EventPropertiesPanel != null)
+                    // The events region has already built this panel on EventListPanel item 0, its
+                    // data list longer than an event's data can grow. It is built here only if it is
+                    // missing, so that panel is not replaced by a copy.
+                    if ((EventPropertiesPanel == null) && ((EventPropertiesPanel = EventListPanel.GetItem(0).CreateNextPanel("Событие: ")) != null))
                     {
                         EventPropertiesPanel.Position = MenuVALMETRA.SubMenuPositionEnum.Intersect;
                         EventPropertiesPanel.BeforeRedraw = new MenuVALMETRA.Menu_BeforeRedraw_Handler(BeforeRedrawEventPropertiesPanel);

@@ -198,22 +198,26 @@ namespace Menu
             // read item builds a fresh thread, since a finished Thread object cannot be started
             // again.
             LoadThread = null;
-            // This runs on the load thread, not the UI thread, so the label and the menu items
-            // below are touched from outside the thread that owns the form.
-            MainForm.MForm.DeviceLabel.Text = Device.Name; 
-			// Items 0, 2, 3 and 4 of the root panel are the ones greyed out when reading starts;
-			// item 1 is left as it is, and this list must match the one that disables them.
-			SubMenuPanel par = menu.BaseNode;
-			MenuStyleClass story = par.Style;
-			par.GetItem(0).Style = story;
-			par.GetItem(0).Active = true;
-			par.GetItem(2).Style = story;
-			par.GetItem(2).Active = true;
-			par.GetItem(3).Style = story;
-			par.GetItem(3).Active = true;
-			par.GetItem(4).Style = story;
-			par.GetItem(4).Active = true;
-			par.Redraw();
+            // This runs on the load thread, so the label and the menu items below are handed to
+            // the thread that owns the form.
+			if (MainForm.MForm.IsDisposed || !MainForm.MForm.IsHandleCreated) return;
+			MainForm.MForm.BeginInvoke(new MethodInvoker(delegate
+			{
+				MainForm.MForm.DeviceLabel.Text = Device.Name; 
+				// Items 0, 2, 3 and 4 of the root panel are the ones greyed out when reading starts;
+				// item 1 is left as it is, and this list must match the one that disables them.
+				SubMenuPanel par = menu.BaseNode;
+				MenuStyleClass story = par.Style;
+				par.GetItem(0).Style = story;
+				par.GetItem(0).Active = true;
+				par.GetItem(2).Style = story;
+				par.GetItem(2).Active = true;
+				par.GetItem(3).Style = story;
+				par.GetItem(3).Active = true;
+				par.GetItem(4).Style = story;
+				par.GetItem(4).Active = true;
+				par.Redraw();
+			}));
 		}
 
 		/// <summary>
@@ -301,21 +305,25 @@ namespace Menu
 			// write item builds a fresh thread, since a finished Thread object cannot be started
 			// again.
 			SaveThread = null;
-			// This runs on the save thread, not the UI thread, so the menu items below are touched
-			// from outside the thread that owns the form.
-			SubMenuPanel par = menu.BaseNode;
-			// Items 0, 1, 2 and 4 of the root panel are the ones greyed out when writing starts;
-			// item 3 is left as it is, and this list must match the one that disables them.
-			MenuStyleClass story = par.Style;
-			par.GetItem(0).Style = story;
-			par.GetItem(0).Active = true;
-			par.GetItem(1).Style = story;
-			par.GetItem(1).Active = true;
-			par.GetItem(2).Style = story;
-			par.GetItem(2).Active = true;
-			par.GetItem(4).Style = story;
-			par.GetItem(4).Active = true;
-			par.Redraw();
+			// This runs on the save thread, so the menu items below are handed to the thread that
+			// owns the form.
+			if (MainForm.MForm.IsDisposed || !MainForm.MForm.IsHandleCreated) return;
+			MainForm.MForm.BeginInvoke(new MethodInvoker(delegate
+			{
+				SubMenuPanel par = menu.BaseNode;
+				// Items 0, 1, 2 and 4 of the root panel are the ones greyed out when writing starts;
+				// item 3 is left as it is, and this list must match the one that disables them.
+				MenuStyleClass story = par.Style;
+				par.GetItem(0).Style = story;
+				par.GetItem(0).Active = true;
+				par.GetItem(1).Style = story;
+				par.GetItem(1).Active = true;
+				par.GetItem(2).Style = story;
+				par.GetItem(2).Active = true;
+				par.GetItem(4).Style = story;
+				par.GetItem(4).Active = true;
+				par.Redraw();
+			}));
 		}
 
 		/// <summary>
@@ -668,12 +676,10 @@ namespace Menu
 						item = panel.GetItem(ind);
 						if(item== null)
 						{break;}
-						// ParentProfile is read before the null check below, so a null entry
-						// throws and ends the fill, and the error is swallowed.
-						item.Name = val.ParentProfile.Name;
 						item.ItemObject = val;
 						if(val != null)
 						{
+							item.Name = val.ParentProfile.Name;
 							item.GetValStr = val.Getstr_StrValue;
 							item.Visible = true;
 						}
@@ -817,6 +823,8 @@ namespace Menu
 			{
 				foreach(PeriferalsClass per in Device.Periferals)
 				{
+					if((ind >= (Device.Pen.Count>>1)) && (Device.Type == 0x50))
+						break;
 					foreach(PeriferalsClass.Channal_class chan in per.Channal)
 					{
 						// Only channels of type 3 get a row in the current-output list.
@@ -832,7 +840,7 @@ namespace Menu
 							ind++;
 							// For device type 0x50 the list shows no more outputs than half the
 							// Pen count, for example 8 pens give at most 4 outputs; this break
-							// also ends only the inner loop.
+							// ends the channel loop, the check above ends the board loop.
 							if((ind >= (Device.Pen.Count>>1)) && (Device.Type == 0x50))
 								break;
 						}

@@ -981,8 +981,8 @@ namespace SELVETIX
             folderBrowserDialog1.SelectedPath = MainForm.MForm.Device.ProjectsDir;
             if (folderBrowserDialog1.ShowDialog() == DialogResult.OK)
             {
-                // ProjectsDir changes here, before OK. Cancel does not undo it.
-                PrjDir.Text = MainForm.MForm.Device.ProjectsDir = folderBrowserDialog1.SelectedPath;
+                // Only the box changes; OK copies it to ProjectsDir, Cancel drops it.
+                PrjDir.Text = folderBrowserDialog1.SelectedPath;
             }
         }
 

@@ -164,7 +164,7 @@ namespace SELVETIX.Variables
 				{
 					Set_color((byte)(tmp));
 				}
-				Calc = Threads.intCOM_thread.ReadStrParameters(":"+ParentDevice.DevAddress+";37;"+bufstr+"0003;");
+				Set_Calc(Threads.intCOM_thread.ReadStrParameters(":"+ParentDevice.DevAddress+";37;"+bufstr+"0003;"));
 				
 				if (err>0) 
 					Constants_Enums.SetErrorWrEvent(this, new ErrorEventArgs("Ошибка загр. параметров события "+ Name + ":" + err.ToString(), 0));
@@ -213,6 +213,7 @@ namespace SELVETIX.Variables
 				int i;
 				for (i=0;i<ParentDevice.MaxProfileCount;i++)
 				{
+					profile = null;
 					Str = aFile.ReadLine();
 					if ((Str=="null")||(Str==null)) break;
 					rec = StrToByte(Str, out err);
@@ -228,7 +229,7 @@ namespace SELVETIX.Variables
 						}
 					}
 					Str = aFile.ReadLine();
-					ProfileValues.Add(new ProfileValClass(profile, this, Str));
+					if (profile != null) ProfileValues.Add(new ProfileValClass(profile, this, Str));
 				}
 				ProfileValues.TrimToSize();
 			}
@@ -348,6 +349,7 @@ namespace SELVETIX.Variables
 			catch(Exception E)
 			{
 				Constants_Enums.SetErrorEvent(this, new ErrorEventArgs("Ошибка сохр. параметров события "+ Name + "." + E.Message, 0));
+				err++;
 			}
 			return err;
 		}

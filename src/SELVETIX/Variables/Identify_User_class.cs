@@ -474,6 +474,7 @@ namespace SELVETIX.Variables
 				catch( Exception ex )
 				{
 					Constants_Enums.SetErrorEvent(this, new ErrorEventArgs("Ошибка сохр. пароля пользователя " + Name + "." + ex.Message, 0 ) );
+					err++;
 				}
 
 				return err;

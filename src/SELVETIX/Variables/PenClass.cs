@@ -1546,9 +1546,8 @@ namespace SELVETIX.Variables
                     width = (byte)inti;
                 }
 
-                // The formula is assigned directly, so Func.Function is not updated as Set_Calc
-                // would do it. An empty reply also replaces Calc.
-                Calc = Threads.intCOM_thread.ReadStrParameters(rd + "0005;");
+                // Set_Calc keeps Func.Function in step and ignores an empty reply.
+                Set_Calc(Threads.intCOM_thread.ReadStrParameters(rd + "0005;"));
 
                 if (Threads.intCOM_thread.ReadParameters(rd + "0006;", ref inti, ref df) == false)
                 {
@@ -1584,10 +1583,9 @@ namespace SELVETIX.Variables
                 }
                 else
                 {
-                    // MaxVal and MinVal are assigned directly. This skips the clamping, the max >
-                    // min rule, the redraw flags and the Delta update that Set_MaxVal and
-                    // Set_MinVal perform.
-                    MaxVal = df;
+                    // Through Set_MaxVal and Set_MinVal, as when loading from a file: max before
+                    // min, the clamping, the max > min rule, the redraw flags and Delta.
+                    Set_MaxVal(df.ToString());
                 }
                 if (Threads.intCOM_thread.ReadParameters(rd + "0008;", ref inti, ref df) == false)
                 {
@@ -1595,7 +1593,7 @@ namespace SELVETIX.Variables
                 }
                 else
                 {
-                    MinVal = df;
+                    Set_MinVal(df.ToString());
                 }
                 if (Threads.intCOM_thread.ReadParameters(rd + "0009;", ref inti, ref df) == false)
                 {
@@ -1876,6 +1874,7 @@ namespace SELVETIX.Variables
             catch (Exception e)
             {
                 Constants_Enums.SetErrorEvent(this, new ErrorEventArgs("Ошибка сохр. параметров пера " + Name + "." + e.Message, 0));
+                Err++;
             }
             // A return of 1 can mean either a port or preliminary-command failure or a single
             // failed parameter.
@@ -2554,6 +2553,7 @@ namespace SELVETIX.Variables
                 catch (Exception e)
                 {
                     Constants_Enums.SetErrorEvent(this, new ErrorEventArgs("Ошибка загр. параметров уставки " + Name + "." + e.Message, 0));
+                    Err++;
                 }
                 return Err;
             }
@@ -2609,12 +2609,11 @@ namespace SELVETIX.Variables
                     }
 
                     ProfileValues.Clear();
-                    prof = null;
                     // Profile pairs are read until the "null" line, the end of the file or
-                    // MaxProfileCount pairs. If an index matches no profile, prof keeps the
-                    // previous match, or null for the first pair.
+                    // MaxProfileCount pairs. A pair whose index matches no profile is skipped.
                     for (int ii = 0; ii < ParentPen.ParentDevice.MaxProfileCount; ii++)
                     {
+                        prof = null;
                         str = sr.ReadLine();
                         if (str == "null" || str == null) break;
                         r2 = StrToByte(str, out r);
@@ -2632,7 +2631,7 @@ namespace SELVETIX.Variables
                         str = sr.ReadLine();
                         // An unparsable value line is not checked, and the pair is still added.
                         v = StrToFloat(str, out r);
-                        ProfileValues.Add(new ProfileValClass(prof, this, v));
+                        if (prof != null) ProfileValues.Add(new ProfileValClass(prof, this, v));
                     }
                     ProfileValues.TrimToSize();
                 }
@@ -2741,6 +2740,7 @@ namespace SELVETIX.Variables
                 catch (Exception e)
                 {
                     Constants_Enums.SetErrorEvent(this, new ErrorEventArgs("Ошибка сохр. параметров уставки " + Name + "." + e.Message, 0));
+                    Err++;
                 }
 
                 return Err;
@@ -3071,6 +3071,7 @@ namespace SELVETIX.Variables
                 catch (Exception e)
                 {
                     Constants_Enums.SetErrorEvent(this, new ErrorEventArgs("Ошибка загр. параметров тренда " + Name + "." + e.Message, 0));
+                    Err++;
                 }
                 return Err;
             }
@@ -3111,11 +3112,11 @@ namespace SELVETIX.Variables
                     Set_TimeTrend(sr.ReadLine());
 
                     ProfileValues.Clear();
-                    prof = null;
                     // Profile pairs are read as for setpoints: stop at "null", at the end of the
                     // file or at MaxProfileCount.
                     for (int ii = 0; ii < ParentPen.ParentDevice.MaxProfileCount; ii++)
                     {
+                        prof = null;
                         str = sr.ReadLine();
                         if (str == "null" || str == null) break;
                         r2 = StrToByte(str, out r);
@@ -3132,7 +3133,7 @@ namespace SELVETIX.Variables
                         }
                         str = sr.ReadLine();
                         v = StrToFloat(str, out r);
-                        ProfileValues.Add(new ProfileValClass(prof, this, v));
+                        if (prof != null) ProfileValues.Add(new ProfileValClass(prof, this, v));
                     }
                     ProfileValues.TrimToSize();
                 }
@@ -3218,6 +3219,7 @@ namespace SELVETIX.Variables
                 catch (Exception e)
                 {
                     Constants_Enums.SetErrorEvent(this, new ErrorEventArgs("Ошибка сохр. параметров тренда " + Name + "." + e.Message, 0));
+                    Err++;
                 }
                 return Err;
             }

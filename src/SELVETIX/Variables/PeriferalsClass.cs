@@ -557,6 +557,7 @@ namespace SELVETIX.Variables
 			catch(Exception ex)
 			{
 				Constants_Enums.SetErrorEvent(this,new ErrorEventArgs("Ошибка сохр. параметров устройства "+Name+"."+ex.Message,0));
+				Errors++;
 			}
 			return Errors;
 		}
@@ -1293,9 +1294,9 @@ namespace SELVETIX.Variables
 							Set_DiapMin(oSR.ReadLine());
 							Set_CutLow(oSR.ReadLine());
 							Set_CutHi(oSR.ReadLine());
-							// This line is only consumed to keep the following lines in position.
 							ReadStr=oSR.ReadLine();
 							pByte=StrToByte(ReadStr,out Res);
+							if(Res==0) Set_typecomp(pByte);
 							Set_Pcomp0(oSR.ReadLine());
 							ReadStr=oSR.ReadLine();
 							pByte=StrToByte(ReadStr,out Res);
@@ -1321,11 +1322,12 @@ namespace SELVETIX.Variables
 						//Чистим предидущий список профилей
 						ProfileValues.Clear();
 						ProfileClass Pr;
-						Pr=null;
 						// Pairs of lines are read: a profile index, then its value text. Reading
-						// stops at "null", at end of file, or after MaxProfileCount pairs.
+						// stops at "null", at end of file, or after MaxProfileCount pairs. A pair
+						// whose index matches no profile is skipped.
 						for(int i=0;i<ParentPeriferal.ParentDevice.MaxProfileCount;i++)
 						{
+							Pr=null;
 							ReadStr=oSR.ReadLine();
 							if(ReadStr=="null" || ReadStr==null) break;
 							pByte=StrToByte(ReadStr,out Res);
@@ -1341,7 +1343,7 @@ namespace SELVETIX.Variables
 								}
 							}
 							ReadStr=oSR.ReadLine();
-							ProfileValues.Add(new ProfileValClass(Pr,this,ReadStr));
+							if(Pr!=null) ProfileValues.Add(new ProfileValClass(Pr,this,ReadStr));
 						}
 						ProfileValues.TrimToSize();
 					}
@@ -1398,7 +1400,7 @@ namespace SELVETIX.Variables
 
 					//Для реле и токовых выходов
 					if(Type==2 || Type==3)
-						Calc=Threads.intCOM_thread.ReadStrParameters(ReadAdr+"15;");
+						Set_Calc(Threads.intCOM_thread.ReadStrParameters(ReadAdr+"15;"));
 
 					if(Type==2)
 					{
@@ -1794,6 +1796,7 @@ namespace SELVETIX.Variables
 				catch(Exception ex)
 				{
 					Constants_Enums.SetErrorEvent(this,new ErrorEventArgs("Ошибка сохр. параметров канала "+Name+"."+ex.Message,0));
+					Errors++;
 				}
 				return Errors;
 			}

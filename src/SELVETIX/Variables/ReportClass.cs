@@ -414,7 +414,7 @@ namespace SELVETIX.Variables
                 // Имя отчёта
                 Set_Name(Threads.intCOM_thread.ReadStrParameters(":" + ParentDevice.DevAddress + ";37;" + str_index + "0001;"));
                 // Формула отчёта
-                Calc = Threads.intCOM_thread.ReadStrParameters(":" + ParentDevice.DevAddress + ";37;" + str_index + "0005;");
+                Set_Calc(Threads.intCOM_thread.ReadStrParameters(":" + ParentDevice.DevAddress + ";37;" + str_index + "0005;"));
                 // Состояние отчёта
                 if (!Threads.intCOM_thread.ReadParameters(":" + ParentDevice.DevAddress + ";37;" + str_index + "0002;", ref ires, ref dres))
                     error++;
@@ -697,6 +697,7 @@ namespace SELVETIX.Variables
             catch (Exception e)
             {
                 Constants_Enums.SetErrorEvent(this, new ErrorEventArgs("Ошибка сохр. параметров отчёта " + Name + "." + e.Message, 0));
+                error++;
             }
             return error;
         }

@@ -397,6 +397,7 @@ namespace SELVETIX.Variables
             catch (Exception ee)
             {
                 Constants_Enums.SetErrorEvent(this, new ErrorEventArgs("Ошибка сохр. параметров экрана " + Name + "." + ee.Message, 0));
+                errcount++;
             }
             return errcount;
         }
@@ -791,6 +792,7 @@ namespace SELVETIX.Variables
                 catch (Exception ee)
                 {
                     Constants_Enums.SetErrorEvent(this, new ErrorEventArgs("Ошибка загр. параметров графика экрана " + ParentScreen.Name + "." + ee.Message, 0));
+                    errcount++;
                 }
                 return errcount;
             }
@@ -1038,6 +1040,7 @@ namespace SELVETIX.Variables
                 catch (Exception ee)
                 {
                     Constants_Enums.SetErrorEvent(this, new ErrorEventArgs("Ошибка сохр. параметров графика экрана " + ParentScreen.Name + "." + ee.Message, 0));
+                    errcount++;
                 }
                 return errcount;
             }
@@ -1214,6 +1217,7 @@ namespace SELVETIX.Variables
                 catch (Exception ee)
                 {
                     Constants_Enums.SetErrorEvent(this, new ErrorEventArgs("Ошибка загр. параметров гистогр. экрана " + ParentScreen.Name + "." + ee.Message, 0));
+                    errcount++;
                 }
                 return errcount;
             }
@@ -1329,6 +1333,7 @@ namespace SELVETIX.Variables
                 catch (Exception ee)
                 {
                     Constants_Enums.SetErrorEvent(this, new ErrorEventArgs("Ошибка сохр. параметров гистогр. экрана " + ParentScreen.Name + "." + ee.Message, 0));
+                    errcount++;
                 }
                 return errcount;
             }
@@ -1476,6 +1481,7 @@ namespace SELVETIX.Variables
                 catch (Exception ee)
                 {
                     Constants_Enums.SetErrorEvent(this, new ErrorEventArgs("Ошибка загр. параметров табл. экрана" + ParentScreen.Name + "." + ee.Message, 0));
+                    errcount++;
                 }
                 return errcount;
             }
@@ -1581,6 +1587,7 @@ namespace SELVETIX.Variables
                 catch (Exception ee)
                 {
                     Constants_Enums.SetErrorEvent(this, new ErrorEventArgs("Ошибка сохр. параметров табл. экрана " + ParentScreen.Name + "." + ee.Message, 0));
+                    errcount++;
                 }
                 return errcount;
             }
