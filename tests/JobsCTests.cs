@@ -17,16 +17,6 @@ namespace SELVETIX.Tests
 			return board;
 		}
 
-		// Из полного списка данных канала удаляется последняя строка, и она пропадает из списка
-		private void DeleteLastOfFullDataList(SubMenuPanel props, PeriferalsClass.Channal_class ch)
-		{
-			while (ch.Data.Count < ch.MaxDataCount)
-				ch.AddData(0, 0);
-			Answer(delegate { Choose(form, Choose(form, props, "Данные для вычислений"), null, ch.MaxDataCount - 1); }, DialogResult.Yes);
-			Assert.Equal(ch.MaxDataCount - 1, Shown(Choose(form, props, "Данные для вычислений")).Length);
-			Press(form, Keys.Escape);
-		}
-
 		[Fact]
 		public void BoardsAddedRenamedRetypedAndDeleted()
 		{
@@ -104,7 +94,7 @@ namespace SELVETIX.Tests
 			Answer(delegate { Choose(form, data, null, 0); }, DialogResult.Yes);
 			Assert.Equal("DIO | Дискр. вход 1", ((DPenClass)ch.Data[0]).Name);
 			Assert.Single(ch.Data);
-			DeleteLastOfFullDataList(relay, ch);
+			DeleteLastOfFullDataList(relay, ch.Data, ch.MaxDataCount, delegate { ch.AddData(0, 0); });
 
 			Set(form, relay, "Расчёт", "!D1 | D2");
 			Pick(form, relay, "Мажоритарная логика", 1);
@@ -127,7 +117,7 @@ namespace SELVETIX.Tests
 			ChooseData(form, 0, 0);
 			Press(form, Keys.Escape);
 			Assert.Equal("DIO | Дискр. вход 1", ((DPenClass)ch.Data[0]).Name);
-			DeleteLastOfFullDataList(pvi, ch);
+			DeleteLastOfFullDataList(pvi, ch.Data, ch.MaxDataCount, delegate { ch.AddData(0, 0); });
 			Set(form, pvi, "Расчёт : ", "(D1 + 1) * 50");
 			Pick(form, pvi, "Тип токового выхода : ", 2);
 			Set(form, pvi, "Верх диап. преобразования : ", "20");

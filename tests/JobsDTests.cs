@@ -111,11 +111,7 @@ namespace SELVETIX.Tests
 			ChooseData(form, 0, 0);
 			Assert.Equal(new[] { "Т котла | Значение" }, Shown(data));
 			Press(form, Keys.Escape);
-			// последняя из полного списка данных удаляется из меню
-			while (e.Data.Count < e.MaxDataCount) e.AddData(0, 0);
-			Answer(delegate { Choose(form, Choose(form, ev, "Данные для вычислений"), null, e.MaxDataCount - 1); }, DialogResult.Yes);
-			Assert.Equal(e.MaxDataCount - 1, Shown(Choose(form, ev, "Данные для вычислений")).Length);
-			Press(form, Keys.Escape);
+			DeleteLastOfFullDataList(ev, e.Data, e.MaxDataCount, delegate { e.AddData(0, 0); });
 			Choose(form, ev, "Расчёт: ");
 			Assert.StartsWith(Constants_Enums.ErrFuncText + "Недопустимый символ '>'", Answer(delegate { Edit(form, "D1 > 50"); }, DialogResult.OK)[0]);
 			Set(form, ev, "Расчёт: ", "D1 - 50");

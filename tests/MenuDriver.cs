@@ -193,5 +193,16 @@ namespace SELVETIX.Tests
 		{
 			form.Dispose();
 		}
+
+		// Список data дополняется add до max строк; последняя строка удаляется из подменю
+		// «Данные для вычислений» панели props и пропадает из него
+		protected void DeleteLastOfFullDataList(SubMenuPanel props, System.Collections.ArrayList data, int max, Action add)
+		{
+			while (data.Count < max)
+				add();
+			MenuDriver.Answer(delegate { MenuDriver.Choose(form, MenuDriver.Choose(form, props, "Данные для вычислений"), null, max - 1); }, DialogResult.Yes);
+			Assert.Equal(max - 1, MenuDriver.Shown(MenuDriver.Choose(form, props, "Данные для вычислений")).Length);
+			MenuDriver.Press(form, Keys.Escape);
+		}
 	}
 }
