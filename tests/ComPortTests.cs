@@ -23,7 +23,7 @@ namespace SELVETIX.Tests
 			if( needForm && (MainForm.MForm == null || MainForm.MForm.IsDisposed) )
 				new MainForm();
 			port = new COM_port();
-			Assert.True( port.Open( Constants_Enums.ComPort[rec.ComId], 115200, 1000 ) );
+			Assert.True( port.Open( rec.PortName, 115200, 1000 ) );
 			Threads.intCOM_thread.Port = port;
 			return port;
 		}
