@@ -253,7 +253,7 @@ namespace Menu
         private void BeforeRedrawPerifListPanel(SubMenuPanel panel) //PeriferalsListPanel
         {
             // Units can be added only when MODE is 1.
-            if (Device.MODE == 1) panel.CanAdded = true;
+            if (Device.MODE == (byte)Device_MODE.NoLink) panel.CanAdded = true;
             else panel.CanAdded = false;
             for (int i = 0; i < panel.ItemsCount; i++)
             {

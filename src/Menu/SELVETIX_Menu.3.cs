@@ -109,14 +109,14 @@ namespace Menu
             panel.GetItem(4).Visible = true;
             switch (Device.Type)
             {
-                case (0x2E):
+                case Constants_Enums.SELVETIX_46:
                     {
                         panel.GetItem(2).Visible = true;
                         panel.GetItem(3).Visible = true;
                         panel.GetItem(4).Visible = true;
                         break;
                     }
-                case (0x50):
+                case Constants_Enums.SELVETIX_80:
                     {
                         panel.GetItem(2).Visible = false;
                         panel.GetItem(3).Visible = false;
@@ -683,11 +683,11 @@ namespace Menu
             
             switch (Device.Type)
             {
-                case (0x2E):
+                case Constants_Enums.SELVETIX_46:
                     {
                         break;
                     }
-                case (0x50):
+                case Constants_Enums.SELVETIX_80:
                     {
                         panel.GetItem(10).Visible = false;
                         panel.GetItem(15).Visible = false;
@@ -730,12 +730,12 @@ namespace Menu
             panel.GetItem(5).Visible = true; 
             switch (Device.Type)
             {
-                case (0x2E):
+                case Constants_Enums.SELVETIX_46:
                     {
                         panel.GetItem(5).Visible = true;
                         break;
                     }
-                case (0x50):
+                case Constants_Enums.SELVETIX_80:
                     {
                         panel.GetItem(5).Visible = false;
                         break;

@@ -17,7 +17,7 @@ namespace Menu
         /// <param name="panel">Панель списка установок</param>
         private void BeforeRedrawUstListPanel(MenuVALMETRA.SubMenuPanel panel)
         {
-            if (Device.MODE == 1) panel.CanAdded = true; else panel.CanAdded = false;
+            if (Device.MODE == (byte)SELVETIX.Variables.Device_MODE.NoLink) panel.CanAdded = true; else panel.CanAdded = false;
             // This clears every slot but the last, which keeps its state. Slots left over from a
             // longer previous list are hidden here, so only the entries filled in below show.
             for (int i = 0; i < panel.ItemsCount - 1; i++)
@@ -202,7 +202,7 @@ namespace Menu
         /// <param name="panel">Панель списка трендов</param>
         private void BeforeRedrawTrdListPanel(MenuVALMETRA.SubMenuPanel panel)
         {
-            if (Device.MODE == 1) panel.CanAdded = true; else panel.CanAdded = false;
+            if (Device.MODE == (byte)SELVETIX.Variables.Device_MODE.NoLink) panel.CanAdded = true; else panel.CanAdded = false;
             for (int i = 0; i < panel.ItemsCount - 1; i++)
             {
                 panel.GetItem(i).Visible = false;
@@ -560,7 +560,7 @@ namespace Menu
         private void BeforeRedrawPenListPanel(MenuVALMETRA.SubMenuPanel panel)
         {
             // Adding is offered only in MODE 1. In any other mode, CanAdded is off.
-            if (Device.MODE == 1) panel.CanAdded = true; else panel.CanAdded = false;
+            if (Device.MODE == (byte)SELVETIX.Variables.Device_MODE.NoLink) panel.CanAdded = true; else panel.CanAdded = false;
             for (int i = 0; i < panel.ItemsCount - 1; i++)
             {
                 panel.GetItem(i).Visible = false;
@@ -654,7 +654,7 @@ namespace Menu
             {
                 // For other events, row 5 is shown only in MODE 1. Rows 0 and 1 are re-enabled
                 // below.
-                if (Device.MODE == 1) panel.GetItem(5).Visible = true; else panel.GetItem(5).Visible = false;
+                if (Device.MODE == (byte)SELVETIX.Variables.Device_MODE.NoLink) panel.GetItem(5).Visible = true; else panel.GetItem(5).Visible = false;
                 
             }
             panel.GetItem(0).Active = true;
@@ -914,7 +914,7 @@ namespace Menu
         private void BeforeRedrawEventListPanel(MenuVALMETRA.SubMenuPanel panel)
         {
             // Adding events is possible only in MODE 1.
-            if (Device.MODE == 1) panel.CanAdded = true; else panel.CanAdded = false;
+            if (Device.MODE == (byte)SELVETIX.Variables.Device_MODE.NoLink) panel.CanAdded = true; else panel.CanAdded = false;
             for (int i = 0; i < panel.ItemsCount - 1; i++)
             {
                 panel.GetItem(i).Visible = false;

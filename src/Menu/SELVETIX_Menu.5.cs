@@ -190,7 +190,7 @@ namespace Menu
         {
             // Adding to the report list is enabled only when Device.MODE is 1. For any other mode
             // it is disabled.
-            if (Device.MODE == 1)
+            if (Device.MODE == (byte)Device_MODE.NoLink)
             {
                 panel.CanAdded = true;
             }
@@ -296,10 +296,10 @@ namespace Menu
             panel.GetItem(1).Visible = true;
             switch (Device.Type)
             {
-                case 0x2E:
+                case Constants_Enums.SELVETIX_46:
                     panel.GetItem(1).Visible = true;
                     break;
-                case 0x50:
+                case Constants_Enums.SELVETIX_80:
                     panel.GetItem(1).Visible = false;
                     break;
             }
@@ -462,10 +462,10 @@ namespace Menu
             panel.GetItem(6).Visible = true;
             switch (Device.Type)
             {
-            	case 0x2E:
+            	case Constants_Enums.SELVETIX_46:
                 	panel.GetItem(6).Visible = true;
                     break;
-                case 0x50:
+                case Constants_Enums.SELVETIX_80:
                     panel.GetItem(6).Visible = false;
                     break;
             }

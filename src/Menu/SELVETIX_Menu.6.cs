@@ -44,7 +44,7 @@ namespace Menu
 			ScreenClass scr=ScreenPropertiesPanel.ParentItem.ItemObject as ScreenClass;
 			// Type 1 screens may hold up to 240 analog pens even when MaxPenCount is lower; any
 			// other type is limited by MaxPenCount alone.
-			if((scr.Pen.Count<scr.MaxPenCount)||((scr.Type==1)&&(scr.Pen.Count<240)))
+			if((scr.Pen.Count<scr.MaxPenCount)||((scr.Type==(byte)Screen_Type.Histogram)&&(scr.Pen.Count<240)))
 			{	
 				// The dialog opens just right of the clicked item, overlapping its edge by 4
 				// pixels, in screen coordinates taken from the main form.
@@ -135,14 +135,14 @@ namespace Menu
 
 		private void BeforeRedrawScreenListPanel(SubMenuPanel panel) 
 		{ 
-			if(Device.MODE==1)
+			if(Device.MODE==(byte)Device_MODE.NoLink)
 				panel.CanAdded=true; 
 			else
 				panel.CanAdded=false; 
 			int imax=panel.ItemsCount;
 			// In mode 1 the last item is the Add button, so it is left untouched; in other modes
 			// every item is cleared and adding is turned off.
-			if(Device.MODE==1)
+			if(Device.MODE==(byte)Device_MODE.NoLink)
 				imax--;
 			for(int i=0;i<imax;i++)
 			{

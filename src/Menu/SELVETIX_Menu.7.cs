@@ -283,7 +283,7 @@ namespace Menu
                             // The device type can be edited only when Device.MODE is 1. In any
                             // other mode the item has no ExecuteItem handler, so it only displays
                             // the value.
-                            if (Device.MODE == 1)
+                            if (Device.MODE == (byte)Device_MODE.NoLink)
                                 item0.ExecuteItem = new MenuVALMETRA.Menu_ExecuteItem_Handler(ExecuteListPar);
                             item0 = PerifPropertiesPanel.AddItem("Сетевой адрес: ");
                             item0.Visible = false;

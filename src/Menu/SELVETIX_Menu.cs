@@ -172,8 +172,8 @@ namespace Menu
 		{
 			switch(Device.MODE)
 			{
-				case 0://когда связь
-				case 1://когда нет связи
+				case (byte)Device_MODE.Right://когда связь
+				case (byte)Device_MODE.NoLink://когда нет связи
 					break;
 			}
 		}
@@ -748,11 +748,11 @@ namespace Menu
 			// other type they stay visible.
 			switch(Device.Type)
 			{
-                case 0x2E:
+                case Constants_Enums.SELVETIX_46:
 					panel.GetItem(0).Visible = true;
 					panel.GetItem(1).Visible = true;//Multipl
 					break;
-                case 0x50:
+                case Constants_Enums.SELVETIX_80:
 					panel.GetItem(0).Visible = false;
 					panel.GetItem(1).Visible = false;//Multipl
 					break;
@@ -823,7 +823,7 @@ namespace Menu
 			{
 				foreach(PeriferalsClass per in Device.Periferals)
 				{
-					if((ind >= (Device.Pen.Count>>1)) && (Device.Type == 0x50))
+					if((ind >= (Device.Pen.Count>>1)) && (Device.Type == Constants_Enums.SELVETIX_80))
 						break;
 					foreach(PeriferalsClass.Channal_class chan in per.Channal)
 					{
@@ -841,7 +841,7 @@ namespace Menu
 							// For device type 0x50 the list shows no more outputs than half the
 							// Pen count, for example 8 pens give at most 4 outputs; this break
 							// ends the channel loop, the check above ends the board loop.
-							if((ind >= (Device.Pen.Count>>1)) && (Device.Type == 0x50))
+							if((ind >= (Device.Pen.Count>>1)) && (Device.Type == Constants_Enums.SELVETIX_80))
 								break;
 						}
 					}
