@@ -148,7 +148,7 @@ namespace Menu
     /// not on repaint, so a redraw keeps the user's place. The data column is filled for the
     /// first source only.
     /// </summary>
-    private void AccessMenuForm_Paint(object sender, System.EventArgs e)
+    private void FillLists()
     {
       DevList.Items.Clear(); ChanList.Items.Clear();
       // DevList order is fixed: pens first, then events (only if ShowEvent), then peripherals
@@ -381,7 +381,7 @@ namespace Menu
       if (this.Location.Y + this.Height > SELVETIX.MainForm.MForm.Location.Y + SELVETIX.MainForm.MForm.ClientSize.Height) this.Location = new System.Drawing.Point(this.Location.X, SELVETIX.MainForm.MForm.Location.Y + SELVETIX.MainForm.MForm.ClientSize.Height - 5 - this.Height);
       if (this.Location.X + this.Width > SELVETIX.MainForm.MForm.Location.X + SELVETIX.MainForm.MForm.ClientSize.Width) this.Location = new System.Drawing.Point(SELVETIX.MainForm.MForm.Location.X + SELVETIX.MainForm.MForm.ClientSize.Width - 5 - this.Width, this.Location.Y);
       this.Show();
-      AccessMenuForm_Paint(this, EventArgs.Empty);
+      FillLists();
     }
 
     private void CancelBtn_Click(object sender, System.EventArgs e)

@@ -299,13 +299,13 @@ namespace Menu
                 int counter = 0;
                 lock (Device.Periferals.SyncRoot)
                 {
-                    foreach (PeriferalsClass Pen in (Device.Periferals))
+                    foreach (PeriferalsClass Perif in (Device.Periferals))
                     {
-                        lock (Pen.Channal.SyncRoot)
+                        lock (Perif.Channal.SyncRoot)
                         {
-                            if (Pen.Channal.Count > 0)
+                            if (Perif.Channal.Count > 0)
                             {
-                                foreach (PeriferalsClass.Channal_class Channal in Pen.Channal)
+                                foreach (PeriferalsClass.Channal_class Channal in Perif.Channal)
                                 {
                                     // Only channels of Type 2 are listed and given a profile
                                     // value. Other channel types are skipped without using up a
@@ -341,7 +341,7 @@ namespace Menu
                                                 Channal.ProfileValues.Add(ProfileVal);
                                             }
                                         }
-                                        menuItem.Name = Pen.Name + "/" + Channal.Name;
+                                        menuItem.Name = Perif.Name + "/" + Channal.Name;
                                         menuItem.ItemObject = Channal;
 
                                         if (ProfileVal != null)
@@ -511,14 +511,14 @@ namespace Menu
                 {
                     if (item.ItemObject is EventClass)
                     {
-                        EventClass relay = item.ItemObject as EventClass;
+                        EventClass evnt = item.ItemObject as EventClass;
                         SELVETIX.MainForm.MForm.EditBox.Location = new Point(item.ValRect.X, item.Rect.Y);
                         SELVETIX.MainForm.MForm.EditBox.Size = new Size(item.ValRect.Width, item.ValRect.Height);
-                        SELVETIX.MainForm.MForm.EditBox.Text = relay.SelectedProfileVal.StrValue;
+                        SELVETIX.MainForm.MForm.EditBox.Text = evnt.SelectedProfileVal.StrValue;
                         SELVETIX.MainForm.MForm.EditBox.Tag = item;
                         SELVETIX.MainForm.MForm.EditBox.Visible = true;
                         SELVETIX.MainForm.MForm.EditBox.Focus();
-                        SELVETIX.MainForm.MForm.SetVal = relay.SelectedProfileVal.Setstr_StrValue;
+                        SELVETIX.MainForm.MForm.SetVal = evnt.SelectedProfileVal.Setstr_StrValue;
                     }
                 }
             }

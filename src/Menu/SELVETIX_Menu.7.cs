@@ -130,18 +130,18 @@ namespace Menu
                         item0 = RelayPropertiesPanel.AddItem("Профили: ");
                         SceneCOMItems.Add(item0);
                         item0.Type = MenuVALMETRA.ItemTypeEnum.Next;
-                        MenuVALMETRA.SubMenuPanel EventPrListPanel = item0.CreateNextPanel("Значения профилей");
-                        if (EventPrListPanel != null)
+                        MenuVALMETRA.SubMenuPanel RelayPrListPanel = item0.CreateNextPanel("Значения профилей");
+                        if (RelayPrListPanel != null)
                         {
-                            EventPrListPanel.Position = MenuVALMETRA.SubMenuPositionEnum.Paging;
-                            EventPrListPanel.Numerical = true;
-                            EventPrListPanel.ZeroBased = false;
-                            EventPrListPanel.PrefixNumerical = "";
-                            EventPrListPanel.CanAdded = false;
-                            EventPrListPanel.BeforeRedraw = new MenuVALMETRA.Menu_BeforeRedraw_Handler(BeforeRedrawRelayPrListPanel);
+                            RelayPrListPanel.Position = MenuVALMETRA.SubMenuPositionEnum.Paging;
+                            RelayPrListPanel.Numerical = true;
+                            RelayPrListPanel.ZeroBased = false;
+                            RelayPrListPanel.PrefixNumerical = "";
+                            RelayPrListPanel.CanAdded = false;
+                            RelayPrListPanel.BeforeRedraw = new MenuVALMETRA.Menu_BeforeRedraw_Handler(BeforeRedrawRelayPrListPanel);
                             for (int j = 0; j < Device.MaxProfileCount; j++)
                             {
-                                item0 = EventPrListPanel.AddItem("need");
+                                item0 = RelayPrListPanel.AddItem("need");
                                 item0.Visible = false;
                                 item0.ValueLength = 120;
                                 item0.ExecuteItem = new MenuVALMETRA.Menu_ExecuteItem_Handler(this.ExecuteEvntPr);

@@ -207,14 +207,14 @@ namespace Menu
 				// Items 0, 2, 3 and 4 of the root panel are the ones greyed out when reading starts;
 				// item 1 is left as it is, and this list must match the one that disables them.
 				SubMenuPanel par = menu.BaseNode;
-				MenuStyleClass story = par.Style;
-				par.GetItem(0).Style = story;
+				MenuStyleClass style = par.Style;
+				par.GetItem(0).Style = style;
 				par.GetItem(0).Active = true;
-				par.GetItem(2).Style = story;
+				par.GetItem(2).Style = style;
 				par.GetItem(2).Active = true;
-				par.GetItem(3).Style = story;
+				par.GetItem(3).Style = style;
 				par.GetItem(3).Active = true;
-				par.GetItem(4).Style = story;
+				par.GetItem(4).Style = style;
 				par.GetItem(4).Active = true;
 				par.Redraw();
 			}));
@@ -248,14 +248,14 @@ namespace Menu
 
 						MessageBox.Show("Процесс чтения по СОМ-порту прерван.","Чтение настроек",MessageBoxButtons.OK);
 						MainForm.MForm.DeviceLabel.Text = Device.Name;
-						MenuStyleClass story = item.ParentPanel.Style;
-						item.ParentPanel.GetItem(0).Style = story;
+						MenuStyleClass style = item.ParentPanel.Style;
+						item.ParentPanel.GetItem(0).Style = style;
 						item.ParentPanel.GetItem(0).Active = true;
-						item.ParentPanel.GetItem(2).Style = story;
+						item.ParentPanel.GetItem(2).Style = style;
 						item.ParentPanel.GetItem(2).Active = true;
-						item.ParentPanel.GetItem(3).Style = story;
+						item.ParentPanel.GetItem(3).Style = style;
 						item.ParentPanel.GetItem(3).Active = true;
-						item.ParentPanel.GetItem(4).Style = story;
+						item.ParentPanel.GetItem(4).Style = style;
 						item.ParentPanel.GetItem(4).Active = true;
 						item.ParentPanel.Redraw();
 					}
@@ -313,14 +313,14 @@ namespace Menu
 				SubMenuPanel par = menu.BaseNode;
 				// Items 0, 1, 2 and 4 of the root panel are the ones greyed out when writing starts;
 				// item 3 is left as it is, and this list must match the one that disables them.
-				MenuStyleClass story = par.Style;
-				par.GetItem(0).Style = story;
+				MenuStyleClass style = par.Style;
+				par.GetItem(0).Style = style;
 				par.GetItem(0).Active = true;
-				par.GetItem(1).Style = story;
+				par.GetItem(1).Style = style;
 				par.GetItem(1).Active = true;
-				par.GetItem(2).Style = story;
+				par.GetItem(2).Style = style;
 				par.GetItem(2).Active = true;
-				par.GetItem(4).Style = story;
+				par.GetItem(4).Style = style;
 				par.GetItem(4).Active = true;
 				par.Redraw();
 			}));
@@ -349,14 +349,14 @@ namespace Menu
 						Thread.Sleep(1000);
 						SaveThread = null;
 						MessageBox.Show("Процесс записи по СОМ-порту прерван.","Запись настроек",MessageBoxButtons.OK);
-						MenuStyleClass story = item.ParentPanel.Style;
-						item.ParentPanel.GetItem(0).Style = story;
+						MenuStyleClass style = item.ParentPanel.Style;
+						item.ParentPanel.GetItem(0).Style = style;
 						item.ParentPanel.GetItem(0).Active = true;
-						item.ParentPanel.GetItem(1).Style = story;
+						item.ParentPanel.GetItem(1).Style = style;
 						item.ParentPanel.GetItem(1).Active = true;
-						item.ParentPanel.GetItem(2).Style = story;
+						item.ParentPanel.GetItem(2).Style = style;
 						item.ParentPanel.GetItem(2).Active = true;
-						item.ParentPanel.GetItem(4).Style = story;
+						item.ParentPanel.GetItem(4).Style = style;
 						item.ParentPanel.GetItem(4).Active = true;
 						item.ParentPanel.Redraw();
 					}
@@ -925,10 +925,10 @@ namespace Menu
 			panel.Name = "Канал: "+panel.ParentItem.Name;
 			// Peripheral channels and channels on an external device hide items 3 to 22 of the
 			// panel; other channels show them all again.
-			byte ExtDevType = (panel.ParentItem.ItemObject as PeriferalsClass.Channal_class).Type;
+			byte chanType = (panel.ParentItem.ItemObject as PeriferalsClass.Channal_class).Type;
 			bool Ext = (panel.ParentItem.ItemObject as PeriferalsClass.Channal_class).ParentPeriferal.ExternalDevice;
 			//первые два пункта - выбор перферийного модуля и выбор внешнего устройства
-			if((ExtDevType != 0) || Ext)
+			if((chanType != 0) || Ext)
 				for(int u = 3;u < 23;u++)
 				    panel.GetItem(u).Visible = false;
 			else
@@ -936,7 +936,6 @@ namespace Menu
 				// Separators and "Копировать" too, or they stay hidden after a relay or input channel.
 				for(int t = 3;t < 23;t++)
 				{
-					panel.GetItem(t).Visible = true;
 					panel.GetItem(t).Visible = true;
 				}
 			}
