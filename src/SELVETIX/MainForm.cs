@@ -327,7 +327,7 @@ namespace SELVETIX
 				BeginInvoke(new MethodInvoker(ShowProgress));
 				return;
 			}
-			progressBar.Value = Math.Max(progressBar.Minimum, Math.Min(progressBar.Maximum, (int)Device.Progress));
+			progressBar.Value = Math.Max(progressBar.Minimum, Math.Min(progressBar.Maximum, Device.Progress));
 		}
 
 		/// <summary>

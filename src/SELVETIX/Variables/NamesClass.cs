@@ -89,7 +89,7 @@ namespace SELVETIX.Variables
 			if( val==null )
 			{
 				Err=3;
-				return (byte)0;
+				return 0;
 			}
 
 			byte B = 0;
@@ -103,13 +103,13 @@ namespace SELVETIX.Variables
 				catch
 				{
 					Err = 2;
-					return (byte)0;
+					return 0;
 				}
 			}
 			else
 			{
 				Err = 1;
-				return (byte)0;
+				return 0;
 			}
 			Err=0;
 			return B;

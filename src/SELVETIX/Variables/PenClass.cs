@@ -222,8 +222,7 @@ namespace SELVETIX.Variables
             {
                 // With DataToDB 0 the current value is archived, so the current State stands for
                 // the period's error. The other modes use the error gathered over the period.
-                byte swt = DataToDB;
-                if(swt == 0) return State;
+                if(DataToDB == 0) return State;
                 else return pErrOnPer;
             }
         }
@@ -2060,7 +2059,7 @@ namespace SELVETIX.Variables
                         Dest.AddTrend("");
                         ((TrendClass)Dest.Trend[Dest.Trend.Count - 1]).Set_Name(us.Name);
                         ((TrendClass)Dest.Trend[Dest.Trend.Count - 1]).Value = us.Value;
-                        ((TrendClass)Dest.Trend[Dest.Trend.Count - 1]).Type = (byte)us.Type;
+                        ((TrendClass)Dest.Trend[Dest.Trend.Count - 1]).Type = us.Type;
                         ((TrendClass)Dest.Trend[Dest.Trend.Count - 1]).Set_TimeTrend(us.TimeTrend.ToString());
                     }
                 }

@@ -151,7 +151,7 @@ namespace SELVETIX.Variables
             int errcount = 0;
             int mes = 0;
             double val = 0;
-            byte tcp = 0;
+            byte screenNum = 0;
             string index = "00";
             try
             {
@@ -160,13 +160,13 @@ namespace SELVETIX.Variables
                     return 1;
                 // The device numbers screens from 1, so screen Index 0 is addressed as 1. The byte
                 // cast wraps an Index of 255 to 0.
-                tcp = (byte)(Index + 1);
+                screenNum = (byte)(Index + 1);
                 unsafe
                 {
-                    // HexToStr turns the single byte at tcp into the text that goes in the screen
+                    // HexToStr turns the single byte at screenNum into the text that goes in the screen
                     // field of every request below. It must run before any request is built, or
                     // they all go out with the "00" placeholder.
-                    ParentDevice.oCOM.HexToStr(&tcp, ref index, 1);
+                    ParentDevice.oCOM.HexToStr(&screenNum, ref index, 1);
                 }
                 // This write is sent before any screen parameter is read. If it fails, the method
                 // returns 1 at once and reads nothing, so Name, Align, Type and the three
@@ -206,7 +206,6 @@ namespace SELVETIX.Variables
             byte mes = 0;
             StreamReader reader = null;
             int result = 0;
-            int mesint = 0;
             string[] files;
             // All of a screen's data lives under <project>\Screens\<Index>. The chart, bar chart
             // and table use subdirectories of this same path, so changing Index moves where
@@ -735,11 +734,11 @@ namespace SELVETIX.Variables
                 string index = "00";
                 try
                 {
-                    byte tcp = 0;
-                    tcp= (byte)(ParentScreen.Index + 1);
+                    byte screenNum = 0;
+                    screenNum= (byte)(ParentScreen.Index + 1);
                     unsafe
                     {
-                        ParentScreen.ParentDevice.oCOM.HexToStr(&tcp, ref index, 1);
+                        ParentScreen.ParentDevice.oCOM.HexToStr(&screenNum, ref index, 1);
                     }
                     if (!Threads.intCOM_thread.ReadParameters(":" + ParentScreen.ParentDevice.DevAddress.ToString() + ";37;" + index + "0101;", ref mes, ref val))
                         errcount++;
@@ -876,13 +875,13 @@ namespace SELVETIX.Variables
                 int errcount = 0;
                 byte value; string s_COM = "";
                 string index = "00";
-                byte tcp = 0;
-                tcp = (byte)(ParentScreen.Index + 1);
+                byte screenNum = 0;
+                screenNum = (byte)(ParentScreen.Index + 1);
                 unsafe
                 {
                     // The screen number is converted before the try block. An exception there
                     // reaches the caller and does not bubble up as a counted error.
-                    ParentScreen.ParentDevice.oCOM.HexToStr(&tcp, ref index, 1);
+                    ParentScreen.ParentDevice.oCOM.HexToStr(&screenNum, ref index, 1);
                 }
                 try
                 {
@@ -1192,11 +1191,11 @@ namespace SELVETIX.Variables
                 string index = "00";
                 try
                 {
-                    byte tcp = 0;
-                    tcp = (byte)(ParentScreen.Index+1);
+                    byte screenNum = 0;
+                    screenNum = (byte)(ParentScreen.Index+1);
                     unsafe
                     {
-                        ParentScreen.ParentDevice.oCOM.HexToStr(&tcp, ref index, 1);
+                        ParentScreen.ParentDevice.oCOM.HexToStr(&screenNum, ref index, 1);
                     }
                     if (!Threads.intCOM_thread.ReadParameters(":" + ParentScreen.ParentDevice.DevAddress.ToString() + ";37;" + index + "0201;", ref mes, ref val))
                         errcount++;
@@ -1270,11 +1269,11 @@ namespace SELVETIX.Variables
                 int errcount = 0;
                 byte value; string s_COM = "";
                 string index = "00";
-                byte tcp = 0;
-                tcp = (byte)(ParentScreen.Index + 1);
+                byte screenNum = 0;
+                screenNum = (byte)(ParentScreen.Index + 1);
                 unsafe
                 {
-                    ParentScreen.ParentDevice.oCOM.HexToStr(&tcp, ref index, 1);
+                    ParentScreen.ParentDevice.oCOM.HexToStr(&screenNum, ref index, 1);
                 }
                 try
                 {
@@ -1457,11 +1456,11 @@ namespace SELVETIX.Variables
                 string index = "00";
                 try
                 {
-                    byte tcp = 0;
-                    tcp = (byte)(ParentScreen.Index + 1);
+                    byte screenNum = 0;
+                    screenNum = (byte)(ParentScreen.Index + 1);
                     unsafe
                     {
-                        ParentScreen.ParentDevice.oCOM.HexToStr(&tcp, ref index, 1);
+                        ParentScreen.ParentDevice.oCOM.HexToStr(&screenNum, ref index, 1);
                     }
                     // Each failed read adds one to the count and leaves that field unchanged. The
                     // other fields are still read.
@@ -1533,11 +1532,11 @@ namespace SELVETIX.Variables
                 int errcount = 0;
                 byte value; string s_COM = "";
                 string index = "00";
-                byte tcp = 0;
-                tcp = (byte)(ParentScreen.Index + 1);
+                byte screenNum = 0;
+                screenNum = (byte)(ParentScreen.Index + 1);
                 unsafe
                 {
-                    ParentScreen.ParentDevice.oCOM.HexToStr(&tcp, ref index, 1);
+                    ParentScreen.ParentDevice.oCOM.HexToStr(&screenNum, ref index, 1);
                 }
                 try
                 {
