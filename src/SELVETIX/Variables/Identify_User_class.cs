@@ -396,7 +396,7 @@ namespace SELVETIX.Variables
 			public unsafe int LoadCOMSettings()
 			{
 				int err = 0;
-				byte id_09 = 0;
+				byte idNum = 0;
 				string id = "00";
 
 				try
@@ -410,8 +410,8 @@ namespace SELVETIX.Variables
 					}
 
 					// перевести id в в байты
-					id_09 = (byte)(Index + 1);
-					ParentDevice.oCOM.HexToStr( &id_09, ref id, 1 );
+					idNum = (byte)(Index + 1);
+					ParentDevice.oCOM.HexToStr( &idNum, ref id, 1 );
 
 					// послать выбор пользователя
 					if( Threads.intCOM_thread.WriteParameters(":"+ParentDevice.DevAddress+";38;000000;04;" ) == false )
@@ -438,7 +438,7 @@ namespace SELVETIX.Variables
 			public unsafe int SaveCOMSettings()
 			{
 				int err = 0;
-				byte id_09 = 0;
+				byte idNum = 0;
 				string id = "00";
 
 				if( ParentDevice.oCOM.stop == true )
@@ -450,8 +450,8 @@ namespace SELVETIX.Variables
 				}
 
 				// перевести id в в байты
-				id_09 = (byte)(Index + 1);
-				ParentDevice.oCOM.HexToStr( &id_09, ref id, 1 );
+				idNum = (byte)(Index + 1);
+				ParentDevice.oCOM.HexToStr( &idNum, ref id, 1 );
 
 				try
 				{					

@@ -78,14 +78,14 @@ namespace SELVETIX.Variables
 		/// </summary>
 		public void Set_TypeS(byte val) 
 		{
-			byte CountChan=0;
+			byte NewType=0;
 			//Код типа платы
 			switch(val)
 			{
-				case 0: CountChan=37;break;
-				case 1: CountChan=38;break;
-				case 2: CountChan=38;break;
-				case 3: CountChan=42;break;
+				case 0: NewType=37;break;
+				case 1: NewType=38;break;
+				case 2: NewType=38;break;
+				case 3: NewType=42;break;
 			}
 			// Out-of-range choices are clamped to the last entry of DeviceTypeArray, so the lookup
 			// below cannot run past the array.
@@ -99,7 +99,7 @@ namespace SELVETIX.Variables
 				// from the chosen entry afterwards, so the user's choice wins. For example, choice
 				// 2 sets code 38, which the setter maps to entry 1, and the next line then
 				// restores entry 2.
-				Type=(byte)CountChan;
+				Type=NewType;
 				//Записываем в соответствии с новым типом
 				Types=Constants_Enums.DeviceTypeArray[val];
 				//Чистим каналы

@@ -289,13 +289,13 @@ namespace SELVETIX.Variables
 
         public void Set_SyncTime(string val)
         {
-            byte min = 0;
-            // The second output of StrToByte is checked against zero as the minute. A text such as
-            // "5" passes as hour 5, and any nonzero second result rejects the whole value.
-            byte hour = StrToByte(val, out min);
+            byte err = 0;
+            // The second output of StrToByte is its error code and must be zero. A text such as
+            // "5" passes as hour 5, and any nonzero error code rejects the whole value.
+            byte hour = StrToByte(val, out err);
             // The hour must lie in 0..23. Out-of-range input is ignored and the old value is kept
             // rather than clamped. A byte is never below zero, so the first test always holds.
-            if ((hour >= 0) && (hour < 24) && (min == 0))
+            if ((hour >= 0) && (hour < 24) && (err == 0))
             {
                 if (SyncHour != hour)
                 {
@@ -359,7 +359,7 @@ namespace SELVETIX.Variables
             }
         }
 
-        public void AddData(int i, int type)
+        public void AddData(int i, int j)
         {
             lock (this)
             {
